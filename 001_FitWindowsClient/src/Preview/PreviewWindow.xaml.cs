@@ -1,0 +1,25 @@
+using System.Windows;
+using Fit.Base;
+using Fit.Windows.Client.Print;
+using Fit.Windows.Controls;
+using Fit.Windows.Data;
+using Fit.Windows.Spooler;
+
+namespace Fit.Windows.Client.Preview
+{
+    /// <summary>ズーム表示モード定義</summary>
+    public enum ZoomMode
+    {
+        /// <summary>元のサイズ</summary>
+        OriginalSize = 0,
+
+        /// <summary>拡大率に合わせる</summary>
+        ZoomExtent,
+
+        /// <summary>幅に合わせる</summary>
+        ZoomToWidth,
+
+        /// <summary>高さに合わせる</summary>
+        ZoomToHeight,
+    }
+}
