@@ -38,7 +38,7 @@ namespace Fit.Windows.Presentation.Controls {
 		/// Either IconSource or IconSize changing rebuilds Source from both current values.
 		/// </summary>
 		private static void IconProperyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
-			((ImageMenuItem)d).Source = IconConverter.GetImageFromIcon(((ImageMenuItem)d).IconSource, ((ImageMenuItem)d).IconSize);
+			((ImageMenuItem)d).Source = Fit.Windows.Markup.IconConverter.GetImageFromIcon(((ImageMenuItem)d).IconSource, ((ImageMenuItem)d).IconSize);
 		}
 
 		readonly System.Windows.Controls.Image image = new System.Windows.Controls.Image();

@@ -192,9 +192,9 @@ namespace Fit.Windows.Presentation.Controls
             InitializeComponent();
 
             // Wraps any prior pattern in a character class, then adds ideographic spaces and every
-            // character outside printable ASCII and half-width katakana; with an empty prior value
-            // the first group is "[]*".
-            this.Escape = string.Format("[{0}]*[　]*[^ -~｡-ﾟ]*[　]*", this.Escape);
+            // character outside printable ASCII and half-width katakana; an empty prior value adds
+            // no group.
+            this.Escape = string.Format("{0}[　]*[^ -~｡-ﾟ]*[　]*", string.IsNullOrEmpty(this.Escape) ? string.Empty : "[" + this.Escape + "]*");
             
 
         }
@@ -248,9 +248,7 @@ namespace Fit.Windows.Presentation.Controls
         /// </summary>
         private void ChangeVisibilityInformation()
         {
-            // This compares the TextBlock itself with a string, so this half of the test is always
-            // true.
-            if (!this.textblock.Equals(string.Empty)
+            if (!this.textblock.Text.Equals(string.Empty)
                 && this.textbox.Password.Equals(string.Empty))
             {
                 this.textblock.Visibility = System.Windows.Visibility.Visible;
