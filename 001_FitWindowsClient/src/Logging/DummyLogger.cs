@@ -1,6 +1,4 @@
 using System;
-using Fit.Windows.Log;
-using Fit.Windows.Log.Internal;
 using log4net.Appender;
 
 

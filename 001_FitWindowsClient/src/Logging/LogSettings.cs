@@ -1,7 +1,6 @@
 using log4net.Appender;
 using log4net.Core;
 using log4net.Layout;
-using Fit.Windows.Log;
 
 namespace Fit.Windows.Client.Logging
 {

@@ -1,4 +1,3 @@
-using Fit.Windows.Log;
 using log4net.Appender;
 
 namespace Fit.Windows.Client.Logging

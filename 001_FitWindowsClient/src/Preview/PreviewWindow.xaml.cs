@@ -1,9 +1,6 @@
 using System.Windows;
-using Fit.Base;
 using Fit.Windows.Client.Print;
-using Fit.Windows.Controls;
 using Fit.Windows.Data;
-using Fit.Windows.Spooler;
 
 namespace Fit.Windows.Client.Preview
 {

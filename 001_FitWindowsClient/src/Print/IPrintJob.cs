@@ -1,4 +1,3 @@
-using Fit.Base.Win32API.GDI;
 
 namespace Fit.Windows.Client.Print
 {

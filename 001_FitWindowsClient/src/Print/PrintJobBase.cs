@@ -11,8 +11,6 @@ using System.Collections.Generic;
 
 using Fit.Windows.Data;
 using Fit.Windows.Data.Types;
-using Fit.Windows.Client.XPS;
-using Fit.Windows.Client.Data;
 using Fit.Windows.Client.Util;
 using Fit.Windows.Client.Logging;
 using Fit.Windows.Client.Print.Dialog.WPF;

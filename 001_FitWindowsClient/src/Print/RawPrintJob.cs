@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 using Fit.Windows.Data;
-using Fit.Windows.Properties;
 using Fit.Windows.Client.Util;
 using Fit.Windows.Client.Logging;
 

@@ -1,7 +1,5 @@
-using Fit.Base.Win32API.GDI;
 using Fit.Windows.Data;
 using Fit.Windows.Data.Types;
-using Fit.Windows.Spooler;
 
 namespace Fit.Windows.Client.Print
 {

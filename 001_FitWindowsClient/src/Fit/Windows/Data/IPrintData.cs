@@ -1,4 +1,3 @@
-using Fit.Base;
 using Fit.Windows.Data.Types;
 using System;
 
