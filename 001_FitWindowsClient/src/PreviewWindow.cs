@@ -13,6 +13,7 @@ namespace Fit.Windows.Client
     using Fit.Windows.Client.Preview;
     using Fit.Windows.Client.Properties;
     using Fit.Windows.Data;
+    using static Fit.Windows.Data.PrintDataParser;
     using Fit.Windows.Client.Logging;
     using Fit.Windows.Markup;
 

@@ -179,13 +179,13 @@ namespace Fit.Windows.Client.Preview
             this.InitializeComponent();
 
             // OpenHandカーソルオブジェクトの生成
-            this.cursor_OpenHand = new Cursor(new System.IO.MemoryStream(Resources.openhand));
+            this.cursor_OpenHand = new Cursor(new System.IO.MemoryStream(Properties.Resources.openhand));
             // ClosedHandカーソルオブジェクトの生成
-            this.cursor_ClosedHand = new Cursor(new System.IO.MemoryStream(Resources.closedhand));
+            this.cursor_ClosedHand = new Cursor(new System.IO.MemoryStream(Properties.Resources.closedhand));
             // Handカーソルオブジェクトの生成
-            this.cursor_Hand = new Cursor(new System.IO.MemoryStream(Resources.hand));
+            this.cursor_Hand = new Cursor(new System.IO.MemoryStream(Properties.Resources.hand));
             // Resizeカーソルオブジェクトの生成
-            this.cursor_Resize = new Cursor(new System.IO.MemoryStream(Resources.resize));
+            this.cursor_Resize = new Cursor(new System.IO.MemoryStream(Properties.Resources.resize));
 
             // The binding sits on this control and the close button targets it, so the command is
             // handled here even when focus is inside the popup.

@@ -5,6 +5,7 @@ namespace Fit.Windows.Client.Print
     using System.Collections.Generic;
     using System.Linq;
     using Fit.Windows.Data;
+    using static Fit.Windows.Data.PrintDataParser;
     using System.Threading;
 
     /// <summary>
