@@ -258,6 +258,15 @@ namespace Fit.Windows.Presentation.Controls.Docking
             }
         }
 
+        private void DockingAutoHiddenTabControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded comes again after each re-attach, so the handler is taken off before it is
+            // put on.
+            DockingAutoHiddenTabControl tabControl = (DockingAutoHiddenTabControl)((Grid)sender).Children[0];
+            tabControl.ShowOverlayPanel -= new EventHandler<DockingTypeChangedEventArgs>(DockingAutoHiddenTabControl_ShowOverlayPanel);
+            tabControl.ShowOverlayPanel += new EventHandler<DockingTypeChangedEventArgs>(DockingAutoHiddenTabControl_ShowOverlayPanel);
+        }
+
         private void DockingAutoHiddenTabControl_ShowOverlayPanel(object sender, DockingTypeChangedEventArgs e)
         {
             if (this.ShowOverlayPanel != null)

@@ -87,13 +87,13 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 {
                     writer.WriteElementString("Dock", dock.ToString());
                 }
-                writer.WriteEndElement();
+                writer.WriteFullEndElement();
 
-                writer.WriteEndElement();
+                writer.WriteFullEndElement();
                 
                 i++;
             }
-            writer.WriteEndElement();
+            writer.WriteFullEndElement();
 
             #endregion
 
@@ -110,9 +110,9 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 writer.WriteElementString("Dock_ID", item.Order.ToString());
                 writer.WriteElementString("Size", item.Size.ToString());
 
-                writer.WriteEndElement();
+                writer.WriteFullEndElement();
             }
-            writer.WriteEndElement();
+            writer.WriteFullEndElement();
             
             #endregion
 
@@ -131,15 +131,15 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 {
                     writer.WriteElementString("Dock", dock.ToString());
                 }
-                writer.WriteEndElement();
+                writer.WriteFullEndElement();
 
-                writer.WriteEndElement();
+                writer.WriteFullEndElement();
             }
-            writer.WriteEndElement();
+            writer.WriteFullEndElement();
             
             #endregion
 
-            writer.WriteEndElement();
+            writer.WriteFullEndElement();
 
             return isSucceeded;
         }
@@ -210,9 +210,8 @@ namespace Fit.Windows.Presentation.Controls.Docking
                     }
                     else if (reader.LocalName.Equals("DockLevel"))
                     {
-                        // Reads Dock children until the first end tag, which is DockLevel's own.
-                        // An empty, self-closing DockLevel has no end tag, so the loop would run
-                        // past it.
+                        // Reads Dock children until the first end tag, which is DockLevel's own;
+                        // the writer always writes that end tag, even for an empty path.
                         while (reader.Read())
                         {
                             if (reader.NodeType.Equals(XmlNodeType.Element))
@@ -327,7 +326,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                     {
                         tabCount++;
                     }
-                    else if (reader.LocalName.Equals("Tbas"))
+                    else if (reader.LocalName.Equals("Tabs"))
                     {
                         break;
                     }

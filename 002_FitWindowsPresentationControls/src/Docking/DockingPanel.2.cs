@@ -153,11 +153,9 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 dockingPanel.dockingTabControl.DockingContents.Contents.Add(dockingContent);
             dockingPanel.dockingTabControl.DockingContents.Height = dockingContents.Height;
             dockingPanel.dockingTabControl.DockingContents.Width = dockingContents.Width;
-            // This tests and adds this panel's own tab control, not the target panel's, so a panel
-            // with child panels still gets its tab control appended when the contents are not
-            // empty.
-            if (!dockingContents.Contents.Count.Equals(0) && this.Children.IndexOf(dockingTabControl) == -1)
-                this.Children.Add(dockingTabControl);
+            // The target panel shows its own tab control once it holds contents.
+            if (!dockingContents.Contents.Count.Equals(0) && dockingPanel.Children.IndexOf(dockingPanel.dockingTabControl) == -1)
+                dockingPanel.Children.Add(dockingPanel.dockingTabControl);
             // The path is rebuilt from the parent chain so it matches the panel's current position
             // in the tree.
             SetDockPath();

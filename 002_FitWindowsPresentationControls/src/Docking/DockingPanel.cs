@@ -464,7 +464,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
             // A drag starts only when the last MouseMove left a non-arrow cursor, that is, over
             // the splitter. Capturing the mouse keeps move and up events arriving when the pointer
             // leaves the pane.
-            if (e.LeftButton.Equals(MouseButtonState.Pressed) && !Cursor.Equals(Cursors.Arrow))
+            if (e.LeftButton.Equals(MouseButtonState.Pressed) && Cursor != null && !Cursor.Equals(Cursors.Arrow))
             {
                 dragStartPos = e.GetPosition(this);
                 CaptureMouse();

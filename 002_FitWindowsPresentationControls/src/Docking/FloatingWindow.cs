@@ -429,8 +429,8 @@ namespace Fit.Windows.Presentation.Controls.Docking {
                     else if (!find) {
                         DockingContents contents = new DockingContents();
                         contents.Sequence = dockingPanel.Sequence;
-                        contents.Width = dockingPanel.Width;
-                        contents.Height = dockingPanel.Height;
+                        contents.Width = dockingContents.Width;
+                        contents.Height = dockingContents.Height;
                         panel = panel.AddDockingPanel(dockingContents.DockPath[i], contents);
                     }
                 }
