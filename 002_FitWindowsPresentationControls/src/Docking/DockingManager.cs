@@ -234,14 +234,20 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 nextSequence = Math.Max(nextSequence, item.Sequence + 1);
 
             Dictionary<Dock, int> newPaneSequences = new Dictionary<Dock, int>();
+            Dictionary<Dock, int> newTabCounts = new Dictionary<Dock, int>();
             foreach (DockingContent content in dockingContents)
             {
                 DockingLayout layout = content.DockingLayout;
                 if (layout.Sequence < 0)
                 {
                     if (!newPaneSequences.ContainsKey(layout.Dock))
+                    {
                         newPaneSequences.Add(layout.Dock, nextSequence++);
+                        newTabCounts.Add(layout.Dock, 0);
+                    }
                     layout.Sequence = newPaneSequences[layout.Dock];
+                    // Tabs keep the order of Contents.
+                    layout.TabIndex = newTabCounts[layout.Dock]++;
                     if (layout.DockPath.Count.Equals(0))
                         layout.DockPath.Add(layout.Dock);
                 }
