@@ -268,7 +268,9 @@ namespace Fit.Windows.Presentation.Controls
         //选择日期
         void Day_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (e.LeftButton.Equals(MouseButtonState.Pressed))
+            // The padding cells of the multi-select view hold no date; a click there selects
+            // nothing.
+            if (e.LeftButton.Equals(MouseButtonState.Pressed) && ((Border)sender).DataContext != null)
             {
                 if (calenderMode.Equals(RangeSelectionCalenderMode.MultiSelectCalender))//如果是多选
                 {
