@@ -37,6 +37,15 @@ namespace Fit.Windows.Presentation.Controls
             colorComboBox.popup.IsOpen = (bool)e.NewValue;
         }
 
+        /// <summary>
+        /// The drop-down button's IsChecked is bound to this.
+        /// </summary>
+        public bool IsDropDownOpen
+        {
+            get { return (bool)GetValue(IsDropDownOpenProperty); }
+            set { SetValue(IsDropDownOpenProperty, value); }
+        }
+
         public static readonly DependencyProperty SelectedColorProperty =
             DependencyProperty.Register("SelectedColor", typeof(Color), typeof(ColorComboBox),
             new PropertyMetadata(Colors.Transparent, new PropertyChangedCallback(OnSelectedColorChanged)));

@@ -159,7 +159,7 @@ namespace Fit.Windows.Presentation.Controls
             if (value <= 0)
                 heightDifference = 0;
             else
-                heightDifference = (borderColorPain.ActualHeight * ((360 - value) / 360));
+                heightDifference = (borderColorPain.ActualHeight * (value / 360));
 
             var pos = new Point(0, heightDifference);
 
