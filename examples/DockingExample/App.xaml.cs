@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DockingExample
+{
+    public partial class App : Application
+    {
+    }
+}
