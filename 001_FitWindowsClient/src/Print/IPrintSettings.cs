@@ -25,4 +25,12 @@ namespace Fit.Windows.Client.Print
         /// <summary>設定ファイルの記述情報を指定</summary>
         UseIniSettings = 2,    
     }
+
+    /// <summary>RAWデータの印刷方式</summary>
+    /// <remarks>既定値の 0 は Old ではなく、スプーラ API (OpenPrinter/WritePrinter) で印刷します。</remarks>
+    public enum RawPrintType
+    {
+        /// <summary>System.Printing の印刷キューへジョブを追加する従来方式</summary>
+        Old = 1,
+    }
 }

@@ -62,7 +62,7 @@ namespace Fit.Windows.Client.Print
         /// Rows are {width, height} in 1/100 inch and follow the size order named on each row; A4
         /// is {827,1169}, i.e. 8.27 x 11.69 inches.
         /// </summary>
-        internal readonly int[][] _PaperSizeXYTable = new int[][]
+        internal static readonly int[][] _PaperSizeXYTable = new int[][]
         {
             new int[]{394,583},     // _5x7
             new int[]{583,827},     // A5
@@ -79,7 +79,7 @@ namespace Fit.Windows.Client.Print
         /// Same size order as _PaperSizeXYTable but in 1/10 mm; A4 is {2100,2970}, i.e. 210 x 297
         /// mm. Ledger and Contin share one entry in both tables.
         /// </summary>
-        internal readonly int[][] _PaperSizeXYTableMM = new int[][]
+        internal static readonly int[][] _PaperSizeXYTableMM = new int[][]
         {
             new int[]{1000,1480},   // _5x7
             new int[]{1485,2100},   // A5
@@ -103,7 +103,7 @@ namespace Fit.Windows.Client.Print
         /// <summary>
         /// Has eight entries against nine size rows, so an index for Contin (8) has no entry here.
         /// </summary>
-        internal readonly PaperKind[] _ToPaperKindTable = new PaperKind[]
+        internal static readonly PaperKind[] _ToPaperKindTable = new PaperKind[]
         {   PaperKind.JapanesePostcard, //_5x7
             PaperKind.A5,               //A5
             PaperKind.A4,               //A4
@@ -118,7 +118,7 @@ namespace Fit.Windows.Client.Print
         /// Indexed in the same size order as _ToPaperKindTable; the Ledger slot maps to Continuous
         /// here, not to Ledger.
         /// </summary>
-        internal readonly Fit.Windows.Data.Types.PaperSize[] _ToPaperSizeTable = new Fit.Windows.Data.Types.PaperSize[]
+        internal static readonly Fit.Windows.Data.Types.PaperSize[] _ToPaperSizeTable = new Fit.Windows.Data.Types.PaperSize[]
         {   Fit.Windows.Data.Types.PaperSize.Postcard,      //_5x7
             Fit.Windows.Data.Types.PaperSize.A5,            //A5
             Fit.Windows.Data.Types.PaperSize.A4,            //A4
@@ -218,7 +218,7 @@ namespace Fit.Windows.Client.Print
                 case PrintDialogMode.NotUsePrintDialog:
                     //nothing
                     break;
-                case PrintDialogMode.UseDialog:
+                case PrintDialogMode.EnableSelectPrinterDialog:
                 case PrintDialogMode.DisableSelectPrinterDialog:
                     if (printDatas.Length == 0)
                     {
@@ -250,7 +250,7 @@ namespace Fit.Windows.Client.Print
                                     isSuccess = false;
                                 }
 
-                            }), null);
+                            }));
                         }
                     }
                     else
