@@ -146,7 +146,7 @@ namespace Fit.Windows.Client.Print
         }
 
         /// <summary>
-        /// StartDocPrinter (レベル 1) に渡すドキュメント情報 (DOC_INFO_1)
+        /// StartDocPrinter (レベル 1) に渡すドキュメント情報 (Unicode 版の DOC_INFO_1W として渡します)
         /// </summary>
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         public class DOCINFOA
