@@ -238,6 +238,39 @@ namespace Fit.Windows.Client
             this.closeButton.CommandTarget = this;
             #endregion
 
+            #region アイコンとテキスト
+            this.buttonZoomIn.Icon = Properties.Resources.zoom_in;
+            this.buttonZoomIn.Text = Properties.Resources.Text_ZoomIn;
+            this.buttonZoomOut.Icon = Properties.Resources.zoom_out;
+            this.buttonZoomOut.Text = Properties.Resources.Text_ZoomOut;
+            this.buttonZoomExtent.Icon = Properties.Resources.zoom_extent;
+            this.buttonZoomExtent.Text = Properties.Resources.Text_ZoomExtent;
+            this.buttonZoomToWidth.Icon = Properties.Resources.zoom_width;
+            this.buttonZoomToWidth.Text = Properties.Resources.Text_ZoomToWidth;
+            this.buttonZoomToHeight.Icon = Properties.Resources.zoom_height;
+            this.buttonZoomToHeight.Text = Properties.Resources.Text_ZoomToHeight;
+            this.buttonPageFirst.Icon = Properties.Resources.skip_backward;
+            this.buttonPageFirst.Text = Properties.Resources.Text_MoveToPageFirst;
+            this.buttonPagePrevious.Icon = Properties.Resources.skip_previous;
+            this.buttonPagePrevious.Text = Properties.Resources.Text_MoveToPagePrevious;
+            this.buttonPageNext.Icon = Properties.Resources.skip_next;
+            this.buttonPageNext.Text = Properties.Resources.Text_MoveToPageNext;
+            this.buttonPageLast.Icon = Properties.Resources.skip_forward;
+            this.buttonPageLast.Text = Properties.Resources.Text_MoveToPageLast;
+            this.printButton.Icon = Properties.Resources.print;
+            this.printButton.Text = Properties.Resources.Text_Print;
+            this.closeButton.Icon = Properties.Resources.close;
+            this.closeButton.Text = Properties.Resources.Text_Close;
+            // The zoom rate and page number buttons show their values, so only their tooltips name
+            // them.
+            this.zoomRateButton.toggleButton.ToolTip = Properties.Resources.Text_SpecifyMagnification;
+            this.pageNumberbox.toggleButton.ToolTip = Properties.Resources.Text_SpecifyPage;
+            this.toggleAliasing.Content = new Image() { Source = IconConverter.GetImageFromIcon(Properties.Resources.anti_aliasing, 16), Width = 16, Height = 16 };
+            this.toggleAliasing.ToolTip = Properties.Resources.Text_AntiAliasing;
+            this.reloadButton.Icon = Properties.Resources.refresh;
+            this.reloadButton.Text = Properties.Resources.Text_Reload;
+            #endregion
+
             #region バックグランド
 
             worker = new BackgroundWorker();
@@ -251,6 +284,9 @@ namespace Fit.Windows.Client
             previewImages.PropertyChanged += this.PreviewImages_PropertyChanged;
             this.zoomRateButton.PopupVisibleChanged += PopupVisibleChanged;
             this.pageNumberbox.PopupVisibleChanged += PopupVisibleChanged;
+            this.pageNumberbox.PageNumberChanged += this.pageNumberbox_PageNumberChanged;
+            this.viewer.RateChanged += this.viewer_RateChanged;
+            this.zoomRateButton.RateChanged += this.zoomRateButton_RateChanged;
             // Pages load from page 1 unless a constructor supplies another first page.
             firstPageNumber = 1;
             #endregion

@@ -29,6 +29,8 @@ namespace Fit.Windows.Client.Preview
             // The target is the control itself because the CommandBinding is registered on this
             // control, not on the button inside the popup.
             this.buttonClose.CommandTarget = this;
+            this.buttonClose.Icon = Properties.Resources.close;
+            this.buttonClose.ToolTip = Properties.Resources.Text_Close;
             // The control starts disabled until page numbers arrive. SetPageNumber enables it only
             // for a valid current page and at least two pages.
             this.IsEnabled = false;

@@ -192,6 +192,11 @@ namespace Fit.Windows.Client.Preview
             this.CommandBindings.Add(new CommandBinding(dropDownCloseCommand, (d, e) => { this.IsDropDownOpen = false; }));
             this.buttonClose.Command = dropDownCloseCommand;
             this.buttonClose.CommandTarget = this;
+            this.buttonClose.Icon = Properties.Resources.close;
+            this.buttonClose.ToolTip = Properties.Resources.Text_Close;
+
+            // Dispose detaches this again before the host is disposed.
+            this.navigationView.Paint += new System.Windows.Forms.PaintEventHandler(navigationView_Paint);
         }
 
         #region 印刷イメージの生成

@@ -194,6 +194,11 @@ namespace Fit.Windows.Client.Preview
             this.cursor_OpenHand = new System.Windows.Forms.Cursor(new MemoryStream(Fit.Windows.Client.Properties.Resources.openhand));
             this.cursor_ClosedHand = new System.Windows.Forms.Cursor(new MemoryStream(Fit.Windows.Client.Properties.Resources.closedhand));
             this.pictureBox.Cursor = this.cursor_OpenHand;
+            // Dispose removes these again before the hosts are torn down.
+            this.pictureBox.Paint += this.pictureBox_Paint;
+            this.pictureBox.MouseDown += this.pictureBox_MouseDown;
+            this.pictureBox.MouseMove += this.pictureBox_MouseMove;
+            this.pictureBox.MouseUp += this.pictureBox_MouseUp;
         }
 
         #endregion

@@ -115,6 +115,8 @@ namespace Fit.Windows.Client.Preview
             }));
             buttonClose.Command = dropDownCloseCommand;
             buttonClose.CommandTarget = this;
+            buttonClose.Icon = Properties.Resources.close;
+            buttonClose.ToolTip = Properties.Resources.Text_Close;
         }
 
         private void Popup_Opened(object sender, EventArgs e)
