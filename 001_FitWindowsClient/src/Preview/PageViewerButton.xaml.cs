@@ -194,6 +194,8 @@ namespace Fit.Windows.Client.Preview
             this.buttonClose.CommandTarget = this;
             this.buttonClose.Icon = Properties.Resources.close;
             this.buttonClose.ToolTip = Properties.Resources.Text_Close;
+            this.toggleButton.Content = new System.Windows.Controls.Image() { Source = Fit.Windows.Markup.IconConverter.GetImageFromIcon(Properties.Resources.pageview, 16), Width = 16, Height = 16 };
+            this.toggleButton.ToolTip = Properties.Resources.Text_PageView;
 
             // Dispose detaches this again before the host is disposed.
             this.navigationView.Paint += new System.Windows.Forms.PaintEventHandler(navigationView_Paint);

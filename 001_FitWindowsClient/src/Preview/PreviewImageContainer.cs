@@ -116,6 +116,14 @@ namespace Fit.Windows.Client.Preview
             {
                 lock (this.syncRoot)
                 {
+                    // The worker thread and the UI thread can parse the same page at once; the
+                    // first one stored is kept and the other copy released.
+                    PreviewImage stored;
+                    if (this.previewImages.TryGetValue(pageNumber, out stored))
+                    {
+                        previewImage.EmfData.Dispose();
+                        return stored;
+                    }
                     this.previewImages[pageNumber] = previewImage;
                     this.listPages.Add(pageNumber);
                 }
