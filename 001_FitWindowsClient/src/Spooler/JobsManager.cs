@@ -383,7 +383,8 @@ namespace Fit.Windows.Client.Spooler
                 return bReturn;
             }
 
-            lock (this._colJobsManager)
+            // No jobs lock is held here: DelJob waits for the print thread, which needs that lock
+            // in ClearPrinteing before it can end.
             {
                 try
                 {

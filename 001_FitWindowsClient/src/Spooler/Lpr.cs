@@ -487,13 +487,12 @@ namespace Fit.Windows.Client.Spooler
             // subcommand sequence.
             this.Logger.Debug(string.Format("{0}MainCommand : {1}", debugPrefix, reqPrnJP));
             this.SendToLpd(nws, reqPrnJP);
-            // The ACK results in this method are ignored. A NACK closes the stream, and the next
-            // SendToLpd then fails with ObjectDisposedException or IOException instead of
-            // returning false.
-            this.WaitAck(nws);
+            // A NACK closes the stream in WaitAck, so false is returned at once and Print retries
+            // on a new connection.
+            if (!this.WaitAck(nws)) return false;
 
             // シリアル番号（ファイル名）を作成
-            this.SerialNo = this.ToFormatedString3(DataNo);
+            this.SerialNo = this.ToFormatedString3(this.GetFileNo());
 
             // 制御ファイル送信　（印刷に必要なパラメータが設定されているファイル）
             controlFileStr = string.Format("H{0}\n", this.HostName);
@@ -510,17 +509,18 @@ namespace Fit.Windows.Client.Spooler
             controlFileStr += string.Format("UdfA{0}{1}\n", this.SerialNo, this.HostName);
 
             // 文字列の長さ取得
-            dataFileString = string.Format("\u0002{0}cfA{1}{2}\n", controlFileStr.Length, this.SerialNo, this.HostName);
+            dataFileString = string.Format("\u0002{0} cfA{1}{2}\n", Encoding.Default.GetByteCount(controlFileStr), this.SerialNo, this.HostName);
             this.Logger.Debug(string.Format("{0}CFCommand : {1}", debugPrefix, dataFileString));
             this.SendToLpd(nws, dataFileString);
-            this.WaitAck(nws);
+            if (!this.WaitAck(nws)) return false;
 
             // CONTROLFILEをLPDに送信
             this.Logger.Debug(string.Format("{0}CF    : {1}", debugPrefix, controlFileStr));
             // The trailing zero octet marks the end of the control file, as LPD expects after the
             // counted bytes. That octet is not part of the count.
             this.SendToLpd(nws, string.Format("{0}\0", controlFileStr));
-            this.WaitAck(nws);
+            if (!this.WaitAck(nws)) return false;
+            this.IsSentCtrlFile = true;
 
             // rawファイル送信要求　送信サイズの取得（実データ）
             str = string.Format("\u0003{0} dfA{1}{2}\n", this.RawDataLength, this.SerialNo, this.HostName);
@@ -558,6 +558,7 @@ namespace Fit.Windows.Client.Spooler
 
             // デバッグ用
             this.Logger.Debug(string.Format("{0}Processing start", debugPrefix));
+            nws.WriteTimeout = this.SendTimeoutSecForDataPhase * 1000;
 
             // 高速(FAST)モードの場合は逐次にLPD送信する
             if (this.IsFastMode == true)
@@ -710,11 +711,9 @@ namespace Fit.Windows.Client.Spooler
                 catch (Exception)
                 {
                     this.Logger.Warn(debugPrefix + "DataSending Exception!");
-                    // A bare Exception replaces every failure, including a cancel raised as
-                    // ThreadInterruptedException inside SendToLpd. Print's
-                    // ThreadInterruptedException handler therefore does not see cancellations from
-                    // normal mode.
-                    throw new Exception();
+                    // The failure is passed on as it is, so a cancel still reaches Print's
+                    // ThreadInterruptedException handler.
+                    throw;
                 }
                 finally
                 {
@@ -730,6 +729,7 @@ namespace Fit.Windows.Client.Spooler
 
             // 終了を送信
             this.Logger.Debug(string.Format("{0}Send End Mark", debugPrefix));
+            nws.ReadTimeout = this.ReceiveTimeoutSecForDataEnd * 1000;
             // A single zero octet ends the data file. The WaitAck that follows reads the pending
             // ACK, returning false on a NACK.
             this.SendToLpd(nws, "\0");
@@ -1316,10 +1316,11 @@ namespace Fit.Windows.Client.Spooler
                     {
                         this.Logger.Debug(string.Format("{0}try PortNo=[{1}]", debugPrefix, p));
                         Socket newSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                        // The address is bound locally with the chosen port, and no Connect call
-                        // follows. The NetworkStream is built on this unconnected socket.
-                        newSocket.Bind(new IPEndPoint(this.IpAdder, p));
-                        nws = new NetworkStream(newSocket);
+                        // The chosen port is bound locally, then the printer's LPD port is
+                        // connected.
+                        newSocket.Bind(new IPEndPoint(IPAddress.Any, p));
+                        newSocket.Connect(new IPEndPoint(this.IpAdder, 515));
+                        nws = new NetworkStream(newSocket, true);
 
                         this.Logger.Debug(string.Format(
                             "{0}Try Connecting Printer[IPAdder={1}/PortNo={2}]", 
@@ -1327,7 +1328,7 @@ namespace Fit.Windows.Client.Spooler
                             this.IpAdder.ToString(), 
                             p));
                     }
-                    catch (IOException e)
+                    catch (SocketException e)
                     {
                         DateTime now = DateTime.Now;
                         if (now.Ticks > endTime)
@@ -1408,7 +1409,7 @@ namespace Fit.Windows.Client.Spooler
                             515));
                         nws = lpdSocket.GetStream();
                     }
-                    catch (IOException)
+                    catch (SocketException)
                     {
                         DateTime now = DateTime.Now;
                         if (now.Ticks > endTime)
@@ -1455,6 +1456,9 @@ namespace Fit.Windows.Client.Spooler
                 }
             }
 
+            // コマンドフェーズのタイムアウトを設定
+            nws.ReadTimeout = nws.WriteTimeout = this.TcpTimeoutSecForCommandPhase * 1000;
+
             // デバッグ用
             this.Logger.Debug(string.Format("{0}Processing End", debugPrefix));
             return nws;
@@ -1480,8 +1484,8 @@ namespace Fit.Windows.Client.Spooler
             // 印刷タイプで場合分けを行う。（高速モードは組み込み機のみ）
             switch (this.OutputPrinter.PrintProtocol)
             {
-                case PrintProtocol.FastLpr:
-                case PrintProtocol.FastLprm:
+                case PrinterConstants.PRINT_PROTOCOL_LPR_FAST:
+                case PrinterConstants.PRINT_PROTOCOL_LPR_AND_LPRM_FAST:
                     this.IsFastMode = true;
                     this.Logger.Debug(string.Format("{0}Use fast mode.", debugPrefix));
                     break;
@@ -1507,7 +1511,7 @@ namespace Fit.Windows.Client.Spooler
 
             // Only the first parsed item is sent, and it must be a Raw. Any other type throws
             // InvalidCastException.
-            this.RawDataLength = ((Raw)printData[0]).Stream.Length;
+            this.RawDataLength = ((Fit.Windows.Data.Raw)printData[0]).Stream.Length;
 
             try
             {
@@ -1584,8 +1588,8 @@ namespace Fit.Windows.Client.Spooler
                     {
                         // コマンドフェーズで中止がはいった場合
                         this.Logger.Warn(debugPrefix + "Interrupt in command phase.");
-                        // IsSentCtrlFile is only ever set to false here, so this LPRM branch does
-                        // not run.
+                        // IsSentCtrlFile is set once the control file has been acknowledged, so the
+                        // printer holds a job that LPRM can remove.
                         if (this.IsUseLprm == true && this.IsSentCtrlFile == true)
                         {
                             // LPRm使用可能
@@ -1609,9 +1613,8 @@ namespace Fit.Windows.Client.Spooler
                     }
                 }
 
-                // The limit 10 is fixed and independent of MaxNackRetry. Because CmdPhase returns
-                // true after any successful write, the loop usually breaks on its first pass.
-                if (i >= 10)
+                // CmdPhase returns false on a NACK, so the loop ends here after MaxNackRetry NACKs.
+                if (i >= this.MaxNackRetry)
                 {
                     // デバッグ用
                     this.Logger.Debug(string.Format("{0}NACK retryout!", debugPrefix));
@@ -1622,7 +1625,7 @@ namespace Fit.Windows.Client.Spooler
                 try
                 {
                     // The outcome is only logged. A NACK after the data does not make Print fail.
-                    if (this.DataPhase(nws, job, ((Raw)printData[0]).Stream) == true)
+                    if (this.DataPhase(nws, job, ((Fit.Windows.Data.Raw)printData[0]).Stream) == true)
                     {
                         // デバッグ用
                         this.Logger.Debug(string.Format("{0}Normal Exit", debugPrefix));

@@ -83,21 +83,21 @@ namespace Fit.Windows.Client.Spooler
             try
             {
                  // Both LPR-with-LPRM variants use the Lpr sender.
-                 if (_printer.PrintProtocol == PRINT_PROTOCOL_LPR_AND_LPRM || _printer.PrintProtocol == PRINT_PROTOCOL_LPR_AND_LPRM_FAST)
+                 if (_printer.PrintProtocol == PrinterConstants.PRINT_PROTOCOL_LPR_AND_LPRM || _printer.PrintProtocol == PrinterConstants.PRINT_PROTOCOL_LPR_AND_LPRM_FAST)
                 {
-                    _lpr = new Lpr(_printer, _spooler.PrintBufferSizeKB, this._Logger, _enco);
+                    _lpr = new Lpr(_printer, true, this._Logger, _enco, _spooler.PrintBufferSizeKB);
                     _Logger.Debug(string.Format("{0}IsPrinting Protocol={1}", logPrefix, _printer.PrintProtocol));
                     // Passed by ref, so Print may replace _job. The result fields below read _job
                     // after the call.
                     _lpr.Print(ref this._job);
                 }
-                else if (_printer.PrintProtocol == PRINT_PROTOCOL_TRASH || _printer.PrintProtocol == PRINT_PROTOCOL_TRASH2)
+                else if (_printer.PrintProtocol == PrinterConstants.PRINT_PROTOCOL_TRASH || _printer.PrintProtocol == PrinterConstants.PRINT_PROTOCOL_TRASH2)
                 {
                     // A trash protocol sends nothing, yet the job is still reported as a success
                     // and deleted.
                     _Logger.Info(string.Format("{0}TRASH!", logPrefix));
                 }
-                else if(_printer.PrintProtocol == PRINT_PROTOCOL_RAW)
+                else if(_printer.PrintProtocol == PrinterConstants.PRINT_PROTOCOL_RAW)
                 {
                     _raw = new Raw(_printer, _spooler.PrintBufferSizeKB, this._Logger, _enco);
                     _raw.Print(ref this._job);
@@ -113,7 +113,7 @@ namespace Fit.Windows.Client.Spooler
 
                 // Reached only when no exception was thrown, or when the protocol sent nothing.
                 lprPrintEventArgs.ResultStatus = PrintResultStatus.PRINT_RESULT_SUCCESS;
-                lprPrintEventArgs.ResultCode = RESULT_OK;
+                lprPrintEventArgs.ResultCode = PrinterConstants.RESULT_OK;
                 lprPrintEventArgs.DocName = _job.DocName;
                 lprPrintEventArgs.DocNo = _job.DocNo;
                 lprPrintEventArgs.Exception = null;
@@ -125,17 +125,17 @@ namespace Fit.Windows.Client.Spooler
             {
                 // An interrupted thread is reported as an interrupt, not as a failure.
                 lprPrintEventArgs.ResultStatus = PrintResultStatus.PRINT_RESULT_INTERRUPT;
-                lprPrintEventArgs.ResultCode = RESULT_INTERRUPT;
+                lprPrintEventArgs.ResultCode = PrinterConstants.RESULT_INTERRUPT;
                 lprPrintEventArgs.DocName = _job.DocName;
                 lprPrintEventArgs.DocNo = _job.DocNo;
                 lprPrintEventArgs.Exception = null;
                 _Logger.Info(string.Format("{0}ThreadInterruptedException. DocName=[{1}(No.{2})] pages=[{3}] PrinterName=[{4}({5})]", logPrefix, _job.DocName, _job.DocNo, _job.PrintedPages, _printer.PrinterName, _printer.IpAdder.ToString()), e);
             }
-            catch (System.IO.IOException e)
+            catch (System.Exception e)
             {
-                // A socket or stream error during sending is reported as a failure.
+                // A socket or stream error, or any other error during sending, is reported as a failure.
                 lprPrintEventArgs.ResultStatus = PrintResultStatus.PRINT_RESULT_FAILURE;
-                lprPrintEventArgs.ResultCode = RESULT_NG;
+                lprPrintEventArgs.ResultCode = PrinterConstants.RESULT_NG;
                 lprPrintEventArgs.DocName = _job.DocName;
                 lprPrintEventArgs.DocNo = _job.DocNo;
                 lprPrintEventArgs.Exception = null;

@@ -4,7 +4,6 @@ using System.Net.Sockets;
 
 using Fit.Windows.Client.Logging;
 using Fit.Windows.Data;
-using Fit.Windows.Data.Support;
 using System.Threading;
 using System.IO;
 using System.Text;
@@ -452,15 +451,16 @@ namespace Fit.Windows.Client.Spooler
                     {
                         Logger.Debug(string.Format("{0}try PortNo=[{1}]", m, portNo));
                         var s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                        // This binds the local socket to the printer's address. Only IOException
-                        // is caught, so a SocketException from Bind leaves the method at once.
-                        s.Bind(new IPEndPoint(IpAdder, (int)portNo));
+                        // The chosen port is bound locally, then the printer's port is connected.
+                        // A failed Bind or Connect tries the next port.
+                        s.Bind(new IPEndPoint(IPAddress.Any, (int)portNo));
+                        s.Connect(new IPEndPoint(IpAdder, port));
 
-                        nws = new NetworkStream(s);
+                        nws = new NetworkStream(s, true);
                         Logger.Debug(string.Format("{0}Try Connecting Printer[IPAdder={1}/PortNo={2}]", m, IpAdder.ToString(), portNo));
                         break;
                     }
-                    catch (System.IO.IOException e)
+                    catch (SocketException e)
                     {
                         if (System.DateTime.Now.Ticks > timeoutTime)
                         {
@@ -516,16 +516,15 @@ namespace Fit.Windows.Client.Spooler
                     try
                     {
                         stcp = new TcpClient();
-                        // TcpClient.Connect reports failures as SocketException, which is not
-                        // caught here, so the retry and timeout path below runs only for
-                        // IOException.
+                        // TcpClient.Connect reports failures as SocketException, which leads to the
+                        // retry and timeout path below.
                         stcp.Connect(new IPEndPoint(IpAdder, port));
 
                         Logger.Debug(string.Format("{0}Try Connecting Printer[IP={1}/P={2}]", m, IpAdder.ToString(), port));
                         nws = stcp.GetStream();
                         break;
                     }
-                    catch (System.IO.IOException)
+                    catch (SocketException)
                     {
                         if (System.DateTime.Now.Ticks > timeoutTime)
                         {
@@ -586,6 +585,9 @@ namespace Fit.Windows.Client.Spooler
             {
                 // プリンター接続
                 nws = connectRaw();
+                // ジョブのデータは全て受け取り済み
+                job.ReceivedLength = RawDataLength;
+                job.EndOfStream = true;
                 // データ送信処理
                 DataPhase(nws, job, ((Fit.Windows.Data.Raw)printData[0]).Stream);
                 Logger.Debug(string.Format("{0}Normal Exit", m));
@@ -593,6 +595,7 @@ namespace Fit.Windows.Client.Spooler
             catch (Exception e)
             {
                 Logger.Debug(string.Format("{0}Abnormality Exit", m), e);
+                throw;
             }
             finally
             {

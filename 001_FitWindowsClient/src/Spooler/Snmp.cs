@@ -498,8 +498,8 @@ namespace Fit.Windows.Client.Spooler
 
                 //ipSt.port:161固定
                 PacketSupport outPacket = new PacketSupport(ToByteArray(_commandPacket), _commandPacket.Length, new IPEndPoint(ipSt_Agent, 161));
-                // Receive blocks for at most 8 seconds, then throws, and that is swallowed below.
-                sc.Client.ReceiveTimeout = 8 * 1000;
+                // Receive blocks for at most timeoutSec seconds, then throws.
+                sc.Client.ReceiveTimeout = timeoutSec * 1000;
 
                 Send(sc, outPacket);
                 sbyte[] inbuff = new sbyte[0x800];
@@ -520,8 +520,14 @@ namespace Fit.Windows.Client.Spooler
 
                 AnaryzeReceivedData(respData);
             }
-            catch (Exception)
+            catch (SnmpObjectNotFoundException)
             {
+                throw;
+            }
+            catch (Exception e)
+            {
+                // 応答なし・受信エラーは呼び出し元へIOExceptionで通知する
+                throw new System.IO.IOException(e.Message, e);
             }
         }
 
@@ -705,10 +711,8 @@ namespace Fit.Windows.Client.Spooler
         public SnmpObjectNotFoundException()
         {
         }
-        /// <summary>
-        /// The message argument is not passed to the base class, so Message shows the default text.
-        /// </summary>
         public SnmpObjectNotFoundException(string message)
+            : base(message)
         {
         }
     }

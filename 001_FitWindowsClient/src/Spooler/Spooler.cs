@@ -154,12 +154,7 @@ namespace Fit.Windows.Client.Spooler
         {
             _colPrintersManage = new System.Collections.ObjectModel.Collection<Printer>();
             _colJobsManage = new System.Collections.ObjectModel.Collection<Job>();
-            // Both managers receive the same collection instances, and GetJobCount reads
-            // _colJobsManage directly, which relies on that sharing.
-            _printersManage = new PrintersManager(this, ref _colPrintersManage, logger);
-            _jobsManage = new JobsManager(this, ref _colJobsManage, logger);
-            // The managers were already built with the caller's logger, even when it is null, and
-            // only the Spooler itself switches to a fallback.
+            // The fallback logger is chosen first, so the managers never get a null logger.
             if (logger != null)
             {
                 _logger = logger;
@@ -168,6 +163,10 @@ namespace Fit.Windows.Client.Spooler
             {
                 _logger = GetLogger();
             }
+            // Both managers receive the same collection instances, and GetJobCount reads
+            // _colJobsManage directly, which relies on that sharing.
+            _printersManage = new PrintersManager(this, ref _colPrintersManage, _logger);
+            _jobsManage = new JobsManager(this, ref _colJobsManage, _logger);
 
             this.EnergyLockObject = null;
             this.PrintBufferSizeKB = 64;
@@ -536,9 +535,9 @@ namespace Fit.Windows.Client.Spooler
                 if (printer == null)
                 {
                     _logger.Debug(String.Format("{0}printer is NULL!", WHERE));
-                    // ret is still true at this point, so a missing printer returns true without
-                    // raising any event.
-                    return ret;
+                    // 未登録のプリンタは失敗として通知する
+                    OnPrintResult(new LprPrintEventArgs() { ResultStatus = PrintResultStatus.PRINT_RESULT_FAILURE, ResultCode = StatusCode.PRINT_RESULT_FAILURE, DocName = job.DocName, DocNo = iDocNo });
+                    return false;
                 }
             }
             catch (Exception ex)

@@ -40,7 +40,7 @@ namespace Fit.Windows.Client.Spooler
         public const String C_LPR_RICOH_SNMP_OID = "1.3.6.1.4.1.367.3.2.1.3.2.1.3.0";
 
         // ゼロックス独自のOID表示用
-        public const String C_LPR_XEROX = "XEXOX";
+        public const String C_LPR_XEROX = "XEROX";
 
         // リコー固有のSNMP-DR定義のOID操作用
         public const String C_LPR_RICOH_SNMP_SEARCH_OID = "1.3.6.1.4.1.367.3.2.1.3.2.1.2.0";

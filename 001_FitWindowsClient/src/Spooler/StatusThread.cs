@@ -376,13 +376,14 @@ namespace Fit.Windows.Client.Spooler
                     // interrupts raised during the sleeps.
                     break;
                 }
-                catch (SnmpObjectNotFoundException)
+                catch (Exception e) when (e is SnmpObjectNotFoundException || e is System.IO.IOException)
                 {
                     // OIDが見つからなかった場合は、sysDescrにnullを入れて、次回ループ時にSNMPで取得しに行く
                     // 他のプリンタステータスは初期化して、状態不明にする
                     this._printer.SysDescr = null;
                     previous_isPrinting = false;
-                    // If an OID is missing, the printer is reported as unknown and not printing.
+                    // If an OID is missing or the printer does not answer, the printer is reported as
+                    // unknown and not printing.
                     // sysDescr is cleared so the next pass probes the agent from the start again.
                     previous_status = PRINTER_STATUS_UNKNOWN;
                 }
