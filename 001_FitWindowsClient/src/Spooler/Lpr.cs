@@ -1600,6 +1600,8 @@ namespace Fit.Windows.Client.Spooler
 
                             // デバッグ用
                             this.Logger.Debug(string.Format("{0}NetworkStream Closed.", debugPrefix));
+                            // The mask keeps the same cancel from aborting the LPRM connection.
+                            this.IsInterruptMask = true;
                             nws = this.ConnectLpr();
 
                             // デバッグ用
@@ -1686,6 +1688,7 @@ namespace Fit.Windows.Client.Spooler
                         if (this.IsUseLprm == true)
                         {
                             this.Logger.Debug(string.Format("{0}Use LPRM.", debugPrefix));
+                            this.IsInterruptMask = true;
                             nws = this.ConnectLpr();
                             this.Lprm(nws, job);
 
