@@ -191,7 +191,7 @@ namespace Tests
 
             Print(6, "cancel", "CAN", Data(1000));
             var job = WaitJob(_printer, j => j.ControlFile != null);
-            _spooler.CancelJob(6, "CAN");
+            Assert.True(System.Threading.Tasks.Task.Run(() => _spooler.CancelJob(6, "CAN")).Wait(10000), "CancelJob did not return");
 
             var result = Result();
             Assert.Equal(PrintResultStatus.PRINT_RESULT_INTERRUPT, result.ResultStatus);
