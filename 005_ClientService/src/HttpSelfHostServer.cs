@@ -106,7 +106,7 @@ namespace ClientService
                                 cancellationToken.ThrowIfCancellationRequested();
                                 aliveConfirmationTask = Task.Delay(TimeSpan.FromSeconds(10));
                             }
-                            while (aliveConfirmationTask != await Task.WhenAny(aliveConfirmationTask, contextTask));
+                            while (aliveConfirmationTask == await Task.WhenAny(aliveConfirmationTask, contextTask));
                         }
                     }, cancellationToken).ContinueWith(t =>
                         {

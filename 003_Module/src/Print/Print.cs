@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.IO;
 using System.Collections;
+using Module;
 using Module.Setting;
 using Module.Data;
 using Fit.Windows.Client.Print;
@@ -134,10 +135,10 @@ namespace Print
                 }
 
 
-                // Maps the controller result to a service status. Any value other than Failure,
-                // Abort or Cancel counts as success.
+                // Maps the controller result to a service status. Any value other than Error,
+                // Abort or DialogClosed counts as success.
                 ResultStatus ret = _Controller.DoPrint();
-                if (ret == ResultStatus.Failure)
+                if (ret == ResultStatus.Error)
                 {
                     res.status = StatusCode.Print_Error;
                     res.statusmessage = StatusCode.Print_Error.ToString();
@@ -147,7 +148,7 @@ namespace Print
                     res.status = StatusCode.Print_Abort;
                     res.statusmessage = StatusCode.Print_Abort.ToString();
                 }
-                else if (ret == ResultStatus.Cancel)
+                else if (ret == ResultStatus.DialogClosed)
                 {
                     res.status = StatusCode.Print_DialogClosed;
                     res.statusmessage = StatusCode.Print_DialogClosed.ToString();

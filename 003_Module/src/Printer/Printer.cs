@@ -7,7 +7,6 @@ using Fit.Windows.Client.Logging;
 using Module;
 using Module.Data;
 using Fit.Windows.Client.Print;
-using Fit.Windows.Client.Print.Win32Wrapper;
 namespace Printer
 {
     public class Printer : IModule

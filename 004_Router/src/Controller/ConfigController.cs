@@ -61,7 +61,7 @@ namespace Router.Controller
 
             ResponseData responseData = new ResponseData()
             {
-                status = StatusCode.OK,
+                status = StatusCode.Success,
                 locale = CultureInfo.CurrentUICulture.Name
             };
 

@@ -29,7 +29,7 @@ namespace Router.Controller
             logger.Debug(reqParam.js_log);
 
             ResponseData responseData = new ResponseData();
-            responseData.status = StatusCode.OK;
+            responseData.status = StatusCode.Success;
 
             logger.Debug(string.Format("LogController.Output - end status=[{0}]",
                         System.Enum.GetName(typeof(StatusCode), responseData.status)));

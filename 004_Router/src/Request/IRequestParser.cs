@@ -17,7 +17,7 @@ namespace Router.Request
         /// <param name="request">リクエスト情報</param>
         /// <param name="logger">ロガー</param>
         /// <returns>リクエストパラメータ</returns>
-        Task<Param.RequestParameter> Parse(HttpRequestMessage request, ILogger logger);
+        Task<RequestParameter> Parse(HttpRequestMessage request, ILogger logger);
 
         /// <summary>
         /// リクエストからパラメータを取り出します
@@ -26,6 +26,6 @@ namespace Router.Request
         /// <param name="logger">ロガー</param>
         /// <param name="cacheMode">キャッシュモード</param>
         /// <returns>リクエストパラメータ</returns>
-        Task<Param.RequestParameter> Parse(HttpRequestMessage request, ILogger logger, int cacheMode);
+        Task<RequestParameter> Parse(HttpRequestMessage request, ILogger logger, int cacheMode);
     }
 }

@@ -85,7 +85,7 @@ namespace Router.Response
         {
             HttpStatusCode ret = HttpStatusCode.OK;
             //サーバ側で処理は成功しているが、印刷指示が失敗した場合も500を返す
-            if (responseData.status != StatusCode.OK)
+            if (responseData.status != StatusCode.Success)
             {
                 ret = HttpStatusCode.InternalServerError;
             }

@@ -118,6 +118,11 @@ namespace Module.Data
     Print_Abort = -103,
 
     /// <summary>
+    /// 印刷ページ指定不正
+    /// </summary>
+    E_PRINT_PAGES = -104,
+
+    /// <summary>
     /// レンダリングエラー
     /// </summary>
     Rendering_Error = -201,

@@ -66,7 +66,7 @@ namespace Module.Rendering
 
                     // PDF input is rejected before parsing. Only EMF and EMF+ pages can be drawn
                     // by CreateImageData.
-                    if (parser.Type == DataType.PDF) { throw new InvalidPrintDataException("print data not to be previewed"); }
+                    if (parser.Type == DataType.RawData) { throw new InvalidPrintDataException("print data not to be previewed"); }
 
                     // Only page 1 is parsed here. Other pages are parsed on demand by
                     // GetPreviewImageData.

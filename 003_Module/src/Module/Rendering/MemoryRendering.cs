@@ -64,7 +64,7 @@ namespace Module.Rendering
 
                 parser = new PrintDataParser(stream, Logger);
 
-                if (parser.Type == DataType.PDF) { throw new InvalidPrintDataException("print data not to be previewed"); }
+                if (parser.Type == DataType.RawData) { throw new InvalidPrintDataException("print data not to be previewed"); }
 
                 datas = parser.DoParse(1);
 

@@ -12,6 +12,8 @@ using Fit.Windows.Data;
 using Fit.Windows.Data.Types;
 using Module.Data;
 using Module.Setting;
+using InterpolationMode = System.Drawing.Drawing2D.InterpolationMode;
+using SmoothingMode = System.Drawing.Drawing2D.SmoothingMode;
 
 namespace Module.Rendering
 {
@@ -106,11 +108,11 @@ namespace Module.Rendering
 
                     // The EMF and EMF+ paths differ only in how the page is rasterized. Scaling,
                     // logging and encoding below are shared.
-                    if (dataType == DataType.EMF)
+                    if (dataType == DataType.Emf)
                     {
                         originalimage = EMFtoBitmap(image, baseResolution); // EMFフォーマットから展開済みのbitmap取得
                     }
-                    else if (dataType == DataType.EMFPlus)
+                    else if (dataType == DataType.EmfPlus)
                     {
                         originalimage = EMFPlustoBitmap(image, baseResolution); // EMF＋フォーマットから展開済みのbitmap取得
                     }
@@ -358,10 +360,10 @@ namespace Module.Rendering
 
             switch (emfdata.DataType)
             {
-                case DataType.EMF:
+                case DataType.Emf:
                     type = "EMF";
                     break;
-                case DataType.EMFPlus:
+                case DataType.EmfPlus:
                     type = "EMFPlus";
                     break;
                 default:

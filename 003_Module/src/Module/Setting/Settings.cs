@@ -5,7 +5,6 @@ using System.IO;
 using System.Xml.Serialization;
 using Fit.Windows.Client.Util;
 using Fit.Windows.Client.Logging;
-using Fit.Windows.Client.Logging.Extension;
 using Module.Logging;
 using Module.Data;
 
@@ -220,19 +219,19 @@ namespace Module.Setting
             switch (logLevel.ToUpper())
             {
                 case "NONE":
-                    LogLevel = StandardLogger.Level.NONE;
+                    LogLevel = StandardLogger.Level.None;
                     break;
                 case "DEBUG":
-                    LogLevel = StandardLogger.Level.DEBUG;
+                    LogLevel = StandardLogger.Level.Debug;
                     break;
                 case "WARN":
-                    LogLevel = StandardLogger.Level.WARN;
+                    LogLevel = StandardLogger.Level.Warn;
                     break;
                 case "INFO":
-                    LogLevel = StandardLogger.Level.INFO;
+                    LogLevel = StandardLogger.Level.Info;
                     break;
                 default:
-                    LogLevel = StandardLogger.Level.NONE;
+                    LogLevel = StandardLogger.Level.None;
                     break;
             }
         }

@@ -1,0 +1,9 @@
+namespace Module
+{
+    /// <summary>
+    /// モジュール(印刷・プリンター・レンダリング)の共通インターフェース
+    /// </summary>
+    public interface IModule
+    {
+    }
+}

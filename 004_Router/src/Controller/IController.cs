@@ -1,0 +1,9 @@
+namespace Router.Controller
+{
+    /// <summary>
+    /// コントローラークラスの共通インターフェース
+    /// </summary>
+    interface IController
+    {
+    }
+}
