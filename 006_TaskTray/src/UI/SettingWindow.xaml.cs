@@ -451,7 +451,7 @@ namespace TaskTray.UI
                         if (update == 0)
                         {
                             // コンフィグファイルに保存
-                            if (this.Settings.SetMergeSettings(temp, logger).status == StatusCode.OK)
+                            if (this.Settings.SetMergeSettings(temp, logger).status == StatusCode.Success)
                             {
                                 // On this path update is 1 only when the merge into the config
                                 // file also reports OK.
@@ -463,7 +463,7 @@ namespace TaskTray.UI
                     else
                     {
                         // オプションのパラメータをコンフィグファイルに保存
-                        if (this.Settings.SetMergeSettings(temp, logger).status == StatusCode.OK)
+                        if (this.Settings.SetMergeSettings(temp, logger).status == StatusCode.Success)
                         {
                             update = 1;
                         }
