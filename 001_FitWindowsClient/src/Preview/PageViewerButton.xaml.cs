@@ -179,19 +179,26 @@ namespace Fit.Windows.Client.Preview
             this.InitializeComponent();
 
             // OpenHandカーソルオブジェクトの生成
-            this.cursor_OpenHand = new Cursor(new System.IO.MemoryStream(Resources.openhand));
+            this.cursor_OpenHand = new Cursor(new System.IO.MemoryStream(Properties.Resources.openhand));
             // ClosedHandカーソルオブジェクトの生成
-            this.cursor_ClosedHand = new Cursor(new System.IO.MemoryStream(Resources.closedhand));
+            this.cursor_ClosedHand = new Cursor(new System.IO.MemoryStream(Properties.Resources.closedhand));
             // Handカーソルオブジェクトの生成
-            this.cursor_Hand = new Cursor(new System.IO.MemoryStream(Resources.hand));
+            this.cursor_Hand = new Cursor(new System.IO.MemoryStream(Properties.Resources.hand));
             // Resizeカーソルオブジェクトの生成
-            this.cursor_Resize = new Cursor(new System.IO.MemoryStream(Resources.resize));
+            this.cursor_Resize = new Cursor(new System.IO.MemoryStream(Properties.Resources.resize));
 
             // The binding sits on this control and the close button targets it, so the command is
             // handled here even when focus is inside the popup.
             this.CommandBindings.Add(new CommandBinding(dropDownCloseCommand, (d, e) => { this.IsDropDownOpen = false; }));
             this.buttonClose.Command = dropDownCloseCommand;
             this.buttonClose.CommandTarget = this;
+            this.buttonClose.Icon = Properties.Resources.close;
+            this.buttonClose.ToolTip = Properties.Resources.Text_Close;
+            this.toggleButton.Content = new System.Windows.Controls.Image() { Source = Fit.Windows.Markup.IconConverter.GetImageFromIcon(Properties.Resources.pageview, 16), Width = 16, Height = 16 };
+            this.toggleButton.ToolTip = Properties.Resources.Text_PageView;
+
+            // Dispose detaches this again before the host is disposed.
+            this.navigationView.Paint += new System.Windows.Forms.PaintEventHandler(navigationView_Paint);
         }
 
         #region 印刷イメージの生成
