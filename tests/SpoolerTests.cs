@@ -13,6 +13,7 @@ using Xunit;
 
 namespace Tests
 {
+    using Printer = Fit.Windows.Client.Spooler.Printer; // 003 (Module.dll) has a namespace Printer
     /// <summary>
     /// 001 Spooler through its public API against the stand-in network printer
     /// (stubs/NetworkPrinter) on 127.0.0.1: LPR 515, RAW 9100, SNMP 161 (needs root).
