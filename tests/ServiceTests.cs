@@ -20,6 +20,7 @@ namespace Tests
     /// settings loaded from a copy of the shipped SDPClient.ini in a temp folder. Kept in one class:
     /// Settings.SettingFileName and the rendering cache are process-wide.
     /// </summary>
+    [Collection("Settings")]
     public class ServiceTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "servicetests_" + Guid.NewGuid().ToString("N"));
