@@ -14,7 +14,9 @@ namespace Tests
     /// <summary>
     /// GET /printers through the service's routing handler. The printers are the two CUPS
     /// queues of stubs/winspool/setup-cups.sh, read through the print spooler stand-in.
+    /// In the "Settings" collection: Settings.SettingFileName is process-wide.
     /// </summary>
+    [Collection("Settings")]
     public class PrintersTests
     {
         [DataContract]
