@@ -6,7 +6,7 @@
  *   winspool: GetDefaultPrinter, EnumPrinters (level 2), OpenPrinter, ClosePrinter,
  *             GetPrinter (level 2), DeviceCapabilities (DC_BINS, DC_BINNAMES)
  *   gdi32:    CreateIC, GetDeviceCaps (LOGPIXELSX, LOGPIXELSY), DeleteDC
- * those that take strings under both their "W" and their plain name (for CharSet.Unicode
+ * those with a Unicode form under both their "W" and their plain name (for CharSet.Unicode
  * Mono tries the "W" name first).
  * Strings are UTF-16 as in the Win32 Unicode API; errors are reported the Win32 way
  * (FALSE / -1 / NULL plus a Win32 error code in errno, which is what Mono's
