@@ -33,7 +33,7 @@ namespace Fit.Windows.Data
 			if ( useTempFile )
 			{
 				string tempFile = Path.Combine( Path.GetTempPath(), "svfdirectprint_" + Path.GetRandomFileName() );
-				this.Stream = new FileStream( tempFile, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete, 8192, FileOptions.DeleteOnClose );
+				this.Stream = new FileStream( tempFile, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.Read, 8192, FileOptions.DeleteOnClose );
 			}
 			else
 			{
