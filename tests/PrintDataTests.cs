@@ -75,7 +75,8 @@ namespace Tests
             byte[] data = PrintData(tag, Page(600, 2, 0, 1, 210000, 297000, body1),
                                          Page(600, 2, 0, 1, 210000, 297000, body2),
                                          Page(400, 3, 1, 2, 297000, 420000, body3));
-            string temp = Path.Combine(Path.GetTempPath(), "svfdirectprint_" + Path.GetRandomFileName());
+            // Not the "svfdirectprint_" prefix: the service deletes those temp files when it starts.
+            string temp = Path.Combine(Path.GetTempPath(), "printdatatests_" + Path.GetRandomFileName());
             var stream = new PrintDataStream(data);
             Assert.Equal(tag, stream.Tag);
             Assert.Equal(fileHeader, stream.Read(new byte[fileHeader], 0, fileHeader));
