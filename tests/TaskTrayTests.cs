@@ -70,12 +70,13 @@ namespace Tests
             }
             finally
             {
-                // Under Mono the started service runs as mono-sgen: find it by its command line.
+                // Under Mono the started service runs as mono-sgen: find the one started here by its command line.
+                string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SDPClientService.exe");
                 foreach (string cmdline in Directory.GetDirectories("/proc").Select(d => Path.Combine(d, "cmdline")).Where(File.Exists))
                 {
                     try
                     {
-                        if (File.ReadAllText(cmdline).Contains("SDPClientService.exe"))
+                        if (File.ReadAllText(cmdline).Contains(exe))
                             Process.GetProcessById(int.Parse(Path.GetFileName(Path.GetDirectoryName(cmdline)))).Kill();
                     }
                     catch (Exception) { }

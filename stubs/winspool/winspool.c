@@ -2,12 +2,11 @@
  * Stand-in for the Windows print spooler (winspool.drv) and for the few gdi32.dll
  * printer calls, for running Fit.Windows.Client under Mono on Linux.
  *
- * It exports only the entry points that PrinterInfo uses to list printers:
- *   winspool: GetDefaultPrinter, EnumPrinters (level 2), OpenPrinter, ClosePrinter,
- *             GetPrinter (level 2), DeviceCapabilities (DC_BINS, DC_BINNAMES)
- *   gdi32:    CreateIC, GetDeviceCaps (LOGPIXELSX, LOGPIXELSY), DeleteDC
- * those with a Unicode form under both their "W" and their plain name (for CharSet.Unicode
- * Mono tries the "W" name first).
+ * It exports only the entry points that PrinterInfo uses to list printers, under the
+ * names that Win32Wrapper's imports spell out:
+ *   winspool: GetDefaultPrinterW, EnumPrintersW (level 2), OpenPrinterW, ClosePrinter,
+ *             GetPrinterW (level 2), DeviceCapabilitiesW (DC_BINS, DC_BINNAMES)
+ *   gdi32:    CreateICW, GetDeviceCaps (LOGPIXELSX, LOGPIXELSY)
  * Strings are UTF-16 as in the Win32 Unicode API; errors are reported the Win32 way
  * (FALSE / -1 / NULL plus a Win32 error code in errno, which is what Mono's
  * Marshal.GetLastWin32Error reads for SetLastError=true imports on Linux).
@@ -28,7 +27,6 @@
 #include <cups/cups.h>
 
 #define EXPORT __attribute__((visibility("default")))
-#define ALIAS(name, target) EXPORT __typeof__(target) name __attribute__((alias(#target)));
 
 typedef uint16_t WCHAR;
 typedef uint32_t DWORD;
@@ -230,7 +228,6 @@ EXPORT BOOL EnumPrintersW(DWORD Flags, WCHAR *Name, DWORD Level, unsigned char *
 	cupsFreeDests(num_dests, dests);
 	return succeed();
 }
-ALIAS(EnumPrinters, EnumPrintersW)
 
 EXPORT BOOL GetDefaultPrinterW(WCHAR *pszBuffer, DWORD *pcchBuffer)
 {
@@ -256,7 +253,6 @@ EXPORT BOOL GetDefaultPrinterW(WCHAR *pszBuffer, DWORD *pcchBuffer)
 	cupsFreeDests(num_dests, dests);
 	return succeed();
 }
-ALIAS(GetDefaultPrinter, GetDefaultPrinterW)
 
 EXPORT BOOL OpenPrinterW(WCHAR *pPrinterName, void **phPrinter, void *pDefault)
 {
@@ -280,7 +276,6 @@ EXPORT BOOL OpenPrinterW(WCHAR *pPrinterName, void **phPrinter, void *pDefault)
 	free(name);
 	return ok ? succeed() : fail(ERROR_INVALID_PRINTER_NAME);
 }
-ALIAS(OpenPrinter, OpenPrinterW)
 
 EXPORT BOOL ClosePrinter(void *hPrinter)
 {
@@ -316,7 +311,6 @@ EXPORT BOOL GetPrinterW(void *hPrinter, DWORD Level, unsigned char *pPrinter, DW
 	cupsFreeDests(num_dests, dests);
 	return succeed();
 }
-ALIAS(GetPrinter, GetPrinterW)
 
 /* ---- bins ---- */
 
@@ -372,7 +366,6 @@ EXPORT int DeviceCapabilitiesW(WCHAR *pDevice, WCHAR *pPort, uint16_t fwCapabili
 	errno = ERROR_SUCCESS;
 	return count;
 }
-ALIAS(DeviceCapabilities, DeviceCapabilitiesW)
 
 /* ---- gdi32: information context ---- */
 
@@ -399,7 +392,6 @@ EXPORT void *CreateICW(WCHAR *pszDriver, WCHAR *pszDevice, WCHAR *pszPort, void 
 	errno = ERROR_SUCCESS;
 	return ic;
 }
-ALIAS(CreateIC, CreateICW)
 
 EXPORT int GetDeviceCaps(void *hdc, int index)
 {
@@ -413,12 +405,4 @@ EXPORT int GetDeviceCaps(void *hdc, int index)
 	case LOGPIXELSY: return ((PRINTER_IC *)hdc)->resy;
 	default: return 0;
 	}
-}
-
-EXPORT BOOL DeleteDC(void *hdc)
-{
-	if (hdc == NULL)
-		return fail(ERROR_INVALID_HANDLE);
-	free(hdc);
-	return succeed();
 }
