@@ -73,8 +73,6 @@ namespace NetworkPrinter
         public int AckDelayMs { get; set; }
         /// <summary>While true, SNMP requests get no answer.</summary>
         public bool SnmpSilent { get; set; }
-        /// <summary>Number of SNMP requests answered.</summary>
-        public int SnmpAnswered { get; private set; }
         /// <summary>Number of LPR job requests refused with a NACK.</summary>
         public int NacksSent { get; private set; }
         /// <summary>Called with each line this printer logs.</summary>
@@ -333,7 +331,6 @@ namespace NetworkPrinter
                 {
                     byte[] response = SnmpAnswer(request);
                     _snmp.Send(response, response.Length, from);
-                    SnmpAnswered++;
                 }
                 catch (Exception e)
                 {
