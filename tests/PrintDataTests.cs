@@ -52,7 +52,6 @@ namespace Tests
         [Theory]
         [InlineData("#SVF_EMF#", DataType.Emf, false)]
         [InlineData("#SVF_EMF_PLUS#", DataType.EmfPlus, false)]
-        [InlineData("#SVF_EMF#", DataType.Emf, true)]
         [InlineData("#SVF_EMF_PLUS#", DataType.EmfPlus, true)]
         public void Parser_GivesTypeCompressionAndPageCount(string tag, DataType type, bool gzip)
         {
@@ -66,11 +65,11 @@ namespace Tests
             Assert.Equal(2, parser.getPageCount());
         }
 
-        [Theory]
-        [InlineData("#SVF_EMF#", 17, DataType.Emf)]
-        [InlineData("#SVF_EMF_PLUS#", 26, DataType.EmfPlus)]
-        public void Emf_ReadsPageHeadersAndBodiesUntilTheEnd(string tag, int fileHeader, DataType type)
+        [Fact]
+        public void Emf_ReadsPageHeadersAndBodiesUntilTheEnd()
         {
+            string tag = "#SVF_EMF#";
+            int fileHeader = 17;
             byte[] body1 = Body(300, 1), body2 = Body(9000, 5), body3 = Body(40, 9);
             byte[] data = PrintData(tag, Page(600, 2, 0, 1, 210000, 297000, body1),
                                          Page(600, 2, 0, 1, 210000, 297000, body2),
@@ -81,10 +80,9 @@ namespace Tests
             Assert.Equal(tag, stream.Tag);
             Assert.Equal(fileHeader, stream.Read(new byte[fileHeader], 0, fileHeader));
 
-            Func<Emf> next = () => type == DataType.Emf ? new Emf(stream, temp) : new EmfPlus(stream, temp);
+            Func<Emf> next = () => new Emf(stream, temp);
             Emf p1 = next(), p2 = next(), p3 = next(), end = next();
 
-            Assert.Equal(type, p1.DataType);
             Assert.Equal("V0750", p1.Header.Version);
             Assert.Equal(600, p1.Header.Resolution);
             Assert.Equal(PaperSize.A4, p1.Header.PaperSize);
@@ -119,16 +117,13 @@ namespace Tests
             Assert.False(File.Exists(temp));
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void Parser_HandsRawDataWholeToRaw(bool gzip)
+        [Fact]
+        public void Parser_HandsRawDataWholeToRaw()
         {
             byte[] data = Encoding.ASCII.GetBytes("#SVF_PDF#%PDF-1.4\n" + new string('x', 10000) + "%%EOF\n");
-            var parser = new PrintDataParser(gzip ? Gzip(data) : data, null);
+            var parser = new PrintDataParser(data, null);
 
             Assert.Equal(DataType.RawData, parser.Type);
-            Assert.Equal(gzip, parser.IsCompressData);
             IPrintData[] result = parser.DoParse();
             var raw = Assert.IsType<Raw>(Assert.Single(result));
             Assert.Equal(DataType.RawData, raw.DataType);

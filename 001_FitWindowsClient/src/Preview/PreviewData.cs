@@ -12,14 +12,5 @@ namespace Fit.Windows.Client.Preview
 
         /// <summary>読込失敗時のエラー内容（例外など）</summary>
         public object Content { get; set; }
-
-        public PreviewData()
-        {
-        }
-
-        public PreviewData(byte[] rawData)
-        {
-            this.RawData = rawData;
-        }
     }
 }
