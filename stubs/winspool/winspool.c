@@ -136,6 +136,21 @@ static cups_dest_t *find_dest(const char *name, int num_dests, cups_dest_t *dest
 	return NULL;
 }
 
+/* Reads the CUPS queues into *dests and returns the one that the UTF-16 name names; when there
+   is none, frees them, sets ERROR_INVALID_PRINTER_NAME and returns NULL. */
+static cups_dest_t *get_dest(const WCHAR *wname, int *num_dests, cups_dest_t **dests)
+{
+	char *name = to_utf8(wname);
+	*num_dests = cupsGetDests(dests);
+	cups_dest_t *dest = find_dest(name, *num_dests, *dests);
+	free(name);
+	if (dest == NULL) {
+		cupsFreeDests(*num_dests, *dests);
+		errno = ERROR_INVALID_PRINTER_NAME;
+	}
+	return dest;
+}
+
 /* ---- PRINTER_INFO_2 ---- */
 
 /* Strings of one record, in the order they are laid into the buffer. */
@@ -333,16 +348,11 @@ EXPORT int DeviceCapabilitiesW(WCHAR *pDevice, WCHAR *pPort, uint16_t fwCapabili
 		return -1;
 	}
 
-	char *name = to_utf8(pDevice);
 	cups_dest_t *dests;
-	int num_dests = cupsGetDests(&dests);
-	cups_dest_t *dest = find_dest(name, num_dests, dests);
-	free(name);
-	if (dest == NULL) {
-		cupsFreeDests(num_dests, dests);
-		errno = ERROR_INVALID_PRINTER_NAME;
+	int num_dests;
+	cups_dest_t *dest = get_dest(pDevice, &num_dests, &dests);
+	if (dest == NULL)
 		return -1;
-	}
 
 	const char *sources = cupsGetOption("media-source", dest->num_options, dest->options);
 	char *list = strdup(sources != NULL && *sources ? sources : "auto");
@@ -372,16 +382,11 @@ EXPORT int DeviceCapabilitiesW(WCHAR *pDevice, WCHAR *pPort, uint16_t fwCapabili
 EXPORT void *CreateICW(WCHAR *pszDriver, WCHAR *pszDevice, WCHAR *pszPort, void *pdm)
 {
 	(void)pszDriver; (void)pszPort; (void)pdm;
-	char *name = to_utf8(pszDevice);
 	cups_dest_t *dests;
-	int num_dests = cupsGetDests(&dests);
-	cups_dest_t *dest = find_dest(name, num_dests, dests);
-	free(name);
-	if (dest == NULL) {
-		cupsFreeDests(num_dests, dests);
-		errno = ERROR_INVALID_PRINTER_NAME;
+	int num_dests;
+	cups_dest_t *dest = get_dest(pszDevice, &num_dests, &dests);
+	if (dest == NULL)
 		return NULL;
-	}
 
 	PRINTER_IC *ic = calloc(1, sizeof(PRINTER_IC));
 	ic->resx = ic->resy = 600;
