@@ -489,7 +489,10 @@ namespace Fit.Windows.Client.Spooler
             this.SendToLpd(nws, reqPrnJP);
             // A NACK closes the stream in WaitAck, so false is returned at once and Print retries
             // on a new connection.
-            if (!this.WaitAck(nws)) return false;
+            if (this.WaitAck(nws) == false)
+            {
+                return false;
+            }
 
             // シリアル番号（ファイル名）を作成
             this.SerialNo = this.ToFormatedString3(this.GetFileNo());
@@ -512,14 +515,20 @@ namespace Fit.Windows.Client.Spooler
             dataFileString = string.Format("\u0002{0} cfA{1}{2}\n", Encoding.Default.GetByteCount(controlFileStr), this.SerialNo, this.HostName);
             this.Logger.Debug(string.Format("{0}CFCommand : {1}", debugPrefix, dataFileString));
             this.SendToLpd(nws, dataFileString);
-            if (!this.WaitAck(nws)) return false;
+            if (this.WaitAck(nws) == false)
+            {
+                return false;
+            }
 
             // CONTROLFILEをLPDに送信
             this.Logger.Debug(string.Format("{0}CF    : {1}", debugPrefix, controlFileStr));
             // The trailing zero octet marks the end of the control file, as LPD expects after the
             // counted bytes. That octet is not part of the count.
             this.SendToLpd(nws, string.Format("{0}\0", controlFileStr));
-            if (!this.WaitAck(nws)) return false;
+            if (this.WaitAck(nws) == false)
+            {
+                return false;
+            }
             this.IsSentCtrlFile = true;
 
             // rawファイル送信要求　送信サイズの取得（実データ）
@@ -1457,7 +1466,8 @@ namespace Fit.Windows.Client.Spooler
             }
 
             // コマンドフェーズのタイムアウトを設定
-            nws.ReadTimeout = nws.WriteTimeout = this.TcpTimeoutSecForCommandPhase * 1000;
+            nws.ReadTimeout = this.TcpTimeoutSecForCommandPhase * 1000;
+            nws.WriteTimeout = this.TcpTimeoutSecForCommandPhase * 1000;
 
             // デバッグ用
             this.Logger.Debug(string.Format("{0}Processing End", debugPrefix));
