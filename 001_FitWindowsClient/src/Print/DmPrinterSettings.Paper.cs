@@ -56,8 +56,8 @@ namespace Fit.Windows.Client.Print
             int index = Array.IndexOf(PrintJobBase._ToPaperSizeTable, lpPaperInfo.PaperSize);
             if (index < 0)
             {
-                // 定形外の用紙 (用紙寸法 1/1000 mm を 1/10 mm に)
-                PaperSizeEx userSize = new PaperSizeEx("User", lpPaperInfo.XSizeMicronMillimeters / 100, lpPaperInfo.YSizeMicronMillimeters / 100, PrinterUnit);
+                // 定形外の用紙
+                PaperSizeEx userSize = GetUserPaperSize(lpPaperInfo);
                 width = userSize.Width;
                 height = userSize.Height;
             }
@@ -89,14 +89,14 @@ namespace Fit.Windows.Client.Print
 
         /// <summary>
         /// フリーサイズの用紙をユーザー定義用紙として指定する。
-        /// 寸法はヘッダーの用紙寸法 (XSizeMicronMillimeters / YSizeMicronMillimeters、1/1000 mm) を 1/10 mm にして PrinterUnit に合わせ、IsSwapXYOnDmPaperUser の場合は縦横を入れ替える。
+        /// 寸法は GetUserPaperSize により、IsSwapXYOnDmPaperUser の場合は縦横を入れ替える。
         /// </summary>
         /// <param name="pIn"></param>
         /// <param name="lpPaperInfo"></param>
         /// <returns></returns>
         private Win32Wrapper.DEVMODE SetUserPaperSize(Win32Wrapper.DEVMODE pIn, EmfHeader lpPaperInfo)
         {
-            PaperSizeEx userSize = new PaperSizeEx("User", lpPaperInfo.XSizeMicronMillimeters / 100, lpPaperInfo.YSizeMicronMillimeters / 100, PrinterUnit);
+            PaperSizeEx userSize = GetUserPaperSize(lpPaperInfo);
             short width = (short)userSize.Width;
             short length = (short)userSize.Height;
             if (IsSwapXYOnDmPaperUser)
@@ -112,6 +112,16 @@ namespace Fit.Windows.Client.Print
             pIn.dmFields |= Win32Wrapper.DM.PaperSize | Win32Wrapper.DM.PaperWidth | Win32Wrapper.DM.PaperLength;
             Logger.Debug(string.Format("SetUserPaperSize: [{0}x{1}] Unit=[{2}] -> dmPaperWidth=[{3}] dmPaperLength=[{4}]", lpPaperInfo.XSizeMicronMillimeters, lpPaperInfo.YSizeMicronMillimeters, PrinterUnit, width, length));
             return pIn;
+        }
+
+        /// <summary>
+        /// フリーサイズの用紙寸法。ヘッダーの用紙寸法 (1/1000 mm) を 1/10 mm にして PrinterUnit に合わせる。
+        /// </summary>
+        /// <param name="lpPaperInfo"></param>
+        /// <returns></returns>
+        private PaperSizeEx GetUserPaperSize(EmfHeader lpPaperInfo)
+        {
+            return new PaperSizeEx("User", lpPaperInfo.XSizeMicronMillimeters / 100, lpPaperInfo.YSizeMicronMillimeters / 100, PrinterUnit);
         }
 
         /// <summary>
