@@ -229,12 +229,13 @@ namespace Fit.Windows.Data
 
 			// The parse runs on a new thread. Results arrive only through the Parsed and
 			// ParseFinished events, which are raised on that thread, not the caller's.
-			_ParseThread = new System.Threading.Thread( new System.Threading.ThreadStart( ParseThread ) );
-			_ParseThread.Start();
+			System.Threading.Thread parseThread = new System.Threading.Thread( new System.Threading.ThreadStart( ParseThread ) );
+			_ParseThread = parseThread;
+			parseThread.Start();
 			// With isWait true this call blocks until parsing ends. With false it returns at once
 			// and the thread may still be reading the stream.
 			if ( isWait )
-				_ParseThread.Join();
+				parseThread.Join();
 
 			this.Logger.Debug("PrintDataParser.DoParseThread() - end");
 		}
