@@ -224,7 +224,7 @@ namespace Fit.Windows.Client.Preview
             // pixcelⅠinch=2.54cm  pixceⅠcm=(2.54/300)inch
             this.orignalImageWidth = ((this.data.Header.XSizeMicronMillimeters / 2.54) / Constants.DpiX);
             // The original size comes from the EMF header, scaled by 2.54 and the DPI constants;
-            // Popup_Opened uses the same formula, so both must change together.
+            // Popup_Opened scales this stored size by ratevalue.
             this.orignalImageHeight = ((this.data.Header.YSizeMicronMillimeters / 2.54) / Constants.DpiY);
             memoryStream.Dispose();
         }
@@ -416,8 +416,8 @@ namespace Fit.Windows.Client.Preview
             {
                 this.ratevalue = this.viewHeight / this.orignalImageHeight;
             }
-            this.imageWidth = ((this.data.Header.XSizeMicronMillimeters / 2.54) / Constants.DpiX) * this.ratevalue;
-            this.imageHeight = ((this.data.Header.YSizeMicronMillimeters / 2.54) / Constants.DpiY) * this.ratevalue;
+            this.imageWidth = this.orignalImageWidth * this.ratevalue;
+            this.imageHeight = this.orignalImageHeight * this.ratevalue;
             SetNavigationRectangle(0, 0);
             // Focus moves to the zero-size text box so that keyboard input, such as Escape,
             // reaches the popup.
