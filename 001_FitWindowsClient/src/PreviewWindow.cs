@@ -967,6 +967,14 @@ namespace Fit.Windows.Client
                 {
                     _DataParser.Close();
                 }
+                if (this.Dispatcher.CheckAccess())
+                {
+                    this.DataParseCompleted(null);
+                }
+                else
+                {
+                    this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new DispatcherInvokeWithMessageDelegate(this.DataParseCompleted), (string)null);
+                }
                 throw ex;
             }
         }
