@@ -330,7 +330,7 @@ namespace Fit.Windows.Client.Print.Dialog.WPF
                 ComboBox comboBox=(ComboBox)sender;
                 // The device mode from the previously selected printer is dropped, so it is never
                 // applied to another printer.
-                BufferDevMode= null;
+                if (e.RemovedItems.Count > 0) BufferDevMode= null;
                 ViewPrinterInfo(((string)(comboBox.SelectedItem)));
             }
             catch (Exception ex)
