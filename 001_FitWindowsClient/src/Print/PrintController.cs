@@ -339,6 +339,12 @@ namespace Fit.Windows.Client.Print
                 result = ResultStatus.Abort;
                 clientPrintEventArgs.ResultStatus = result;
                 this.OnPrintResult(clientPrintEventArgs);
+                this.Dispose(null);
+                if (!String.IsNullOrEmpty(this._LogId))
+                {
+                    Logger.Info(Fit.Windows.Client.Properties.Resources.Log_StatusEnd);
+                    Logger.Close();
+                }
             }
             Logger.Debug(String.Format("PrintController.DoPrintThread() - end / RC=[{0}]", result));
             return result;
@@ -441,9 +447,9 @@ namespace Fit.Windows.Client.Print
             ClientPrintEventArgs clientPrintEventArgs = null;
             try
             {
-                // The background path always builds the job from the parser, never from the
-                // IPrintData array.
-                printJob = GetPrintJob(_PrintDataParser, _PrintDataParser.Type);
+                // The background path builds the job from the parser when there is one, otherwise
+                // from the IPrintData array.
+                printJob = _PrintDataParser != null ? GetPrintJob(_PrintDataParser, _PrintDataParser.Type) : GetPrintJob(_PrintDatas);
                 Logger.Debug("PrintController.PrintThreadStart() - [GetPrintJob]");
                 clientPrintEventArgs = printJob.ExecutePrint();
                 Logger.Debug("PrintController.PrintThreadStart() - [ExecutePrint]");
