@@ -241,9 +241,9 @@ namespace Fit.Windows.Client.Print
         private void WaitForNextParse()
         {
             this.SetWait(true);
-            while (this.IsWait)
+            while (this.IsWait && this.Status == ParseStatus.Processing)
             {
-                System.Threading.Thread.Sleep(100);
+                Monitor.Wait(((ICollection)_List).SyncRoot, 100);
             }
             // Waiting stops on either a new page or the end of parsing; only an error end raises
             // here.
