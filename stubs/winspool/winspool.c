@@ -6,7 +6,7 @@
  * names that Win32Wrapper's imports spell out:
  *   winspool: GetDefaultPrinterW, EnumPrintersW (level 2), OpenPrinterW, ClosePrinter,
  *             GetPrinterW (level 2), DeviceCapabilitiesW (DC_BINS, DC_BINNAMES)
- *   gdi32:    CreateICW, GetDeviceCaps (LOGPIXELSX, LOGPIXELSY)
+ *   gdi32:    CreateICW, GetDeviceCaps (LOGPIXELSX, LOGPIXELSY), DeleteDC
  * Strings are UTF-16 as in the Win32 Unicode API; errors are reported the Win32 way
  * (FALSE / -1 / NULL plus a Win32 error code in errno, which is what Mono's
  * Marshal.GetLastWin32Error reads for SetLastError=true imports on Linux).
@@ -396,6 +396,14 @@ EXPORT void *CreateICW(WCHAR *pszDriver, WCHAR *pszDevice, WCHAR *pszPort, void 
 	cupsFreeDests(num_dests, dests);
 	errno = ERROR_SUCCESS;
 	return ic;
+}
+
+EXPORT BOOL DeleteDC(void *hdc)
+{
+	if (hdc == NULL)
+		return fail(ERROR_INVALID_HANDLE);
+	free(hdc);
+	return succeed();
 }
 
 EXPORT int GetDeviceCaps(void *hdc, int index)

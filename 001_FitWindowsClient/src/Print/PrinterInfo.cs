@@ -577,7 +577,7 @@ namespace Fit.Windows.Client.Print
 			// created; in that case the method returns false with no error text.
 			nResolX = 400;
 			nResolY = 400;
-			// The information context created here is never released by this method.
+			// The information context created here is released before this method returns.
 			IntPtr hdcPrinter = Win32Wrapper.CreateIC(driverName, printerName, portName, IntPtr.Zero);
 
 			// The loop runs at most once and is used only so that break can end it early.
@@ -597,6 +597,10 @@ namespace Fit.Windows.Client.Print
 				}
 				bRet = true;
 				break;
+			}
+			if (hdcPrinter != IntPtr.Zero)
+			{
+				Win32Wrapper.DeleteDC(hdcPrinter);
 			}
 			return bRet;
 		}
