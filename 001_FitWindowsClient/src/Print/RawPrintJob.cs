@@ -122,6 +122,7 @@ namespace Fit.Windows.Client.Print
 
                 printJob = pq.AddJob(this._DocumentName);
                 Stream str = printJob.JobStream;
+                bool writeFailed = false;
                 try
                 {
                     foreach (Raw data in dataset)
@@ -141,8 +142,9 @@ namespace Fit.Windows.Client.Print
                 catch (Exception ex)
                 {
                     Fit.Windows.Client.Util.ExceptionLog.detailLog(Logger, ex);
-                    // The job is cancelled on a write failure, but the status loop below still
-                    // runs and can overwrite the Error result with Success.
+                    // The job is cancelled on a write failure, and the status loop below is
+                    // skipped so the Error result stays.
+                    writeFailed = true;
                     printJob.Cancel();
                     _ClientPrintEventArgs.ResultStatus = ResultStatus.Error;
                     _ClientPrintEventArgs.ResultCode = -1;
@@ -152,7 +154,7 @@ namespace Fit.Windows.Client.Print
                 {
                     if (str != null) { str.Close(); }
                 }
-                _IsLoop = true;
+                _IsLoop = !writeFailed;
                 // The timeout is given in seconds and defaults to 60 seconds. A value of 0 or less
                 // creates no timer, and then the status loop does not run at all.
                 double printTimeout = 60 * 1000;
@@ -318,16 +320,24 @@ namespace Fit.Windows.Client.Print
                             _ClientPrintEventArgs.ApiErrorInfo = SetApiErrorInfo("EndDocPrinter", errCode);
                         }
 
-                        // Closed only on this path; if PrintPage throws, the catch below aborts
-                        // without calling ClosePrinter or EndDocPrinter.
+                        // Closed here; if PrintPage throws, the catch below ends the document
+                        // and closes the printer.
                         if (hPrinter != IntPtr.Zero)
                         {
                             Win32Wrapper.ClosePrinter(hPrinter);
+                            hPrinter = IntPtr.Zero;
                         }
                     }
                     catch (Exception ex)
                     {
                         Fit.Windows.Client.Util.ExceptionLog.detailLog(Logger, ex);
+
+                        if (hPrinter != IntPtr.Zero)
+                        {
+                            Win32Wrapper.EndDocPrinter(hPrinter);
+                            Win32Wrapper.ClosePrinter(hPrinter);
+                            hPrinter = IntPtr.Zero;
+                        }
 
                         AbortPrint();
                         Logger.Debug(String.Format("Aborted Prn=[{0}]", _OutputPrinterName), ex);
@@ -405,8 +415,7 @@ namespace Fit.Windows.Client.Print
                     int cnt = 0;
 
                     // Each chunk is copied to unmanaged memory because WritePrinter takes a
-                    // pointer. A failed write is only logged, and dwWritten, usually 0 then, is
-                    // added to the total.
+                    // pointer. A failed write is logged and ends the data with an error.
                     while ((cnt = rawData.Stream.Read(buff, 0, buff.Length)) > 0)
                     {
                         hPrintBuffer = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(cnt);
@@ -418,6 +427,8 @@ namespace Fit.Windows.Client.Print
                             int errCode = Marshal.GetLastWin32Error();
                             string formatMessage = GetFormatMessage((uint)errCode);
                             Logger.Error(String.Format("WritePrinter Error... Prn=[{0}], Err=[{1}]{2}", _OutputPrinterName, errCode, formatMessage));
+                            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(hPrintBuffer);
+                            throw new Exception(String.Format("{0} [{1}]", "WritePrinter Error.", _OutputPrinterName));
                         }
                         _PrintedSize += dwWritten;
                         Logger.Debug(String.Format("WritePrinter [{0}] bytes written. total=[{1}] bytes", dwWritten, _PrintedSize));
