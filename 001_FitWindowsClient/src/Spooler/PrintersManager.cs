@@ -132,7 +132,7 @@ namespace Fit.Windows.Client.Spooler
                         {
                             this.Logger.Debug(string.Format("{0}Printer discovery.", name));
 
-                            if (_colPrintersManage[i].IsWatchStatus)
+                            if (_colPrintersManage[i].IsWatchStatus || _colPrintersManage[i].StatusThread != null)
                             {
                                 this.Logger.Debug(string.Format("{0}Down the monitoring thread status.", name));
 
