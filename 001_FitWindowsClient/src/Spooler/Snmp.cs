@@ -179,7 +179,7 @@ namespace Fit.Windows.Client.Spooler
         {
             string m = string.Format("Snmp[{0}] : createCommandPacket : ", _info);
             int ptr = 0;
-            sbyte[] rangeA = new sbyte[0x80];
+            sbyte[] rangeA = new sbyte[0x800];
 
             // コミュニティ名
             sbyte[] community = ToSByteArray(System.Text.Encoding.UTF8.GetBytes(_community));
