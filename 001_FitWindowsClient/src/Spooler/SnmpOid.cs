@@ -471,11 +471,12 @@ namespace Fit.Windows.Client.Spooler
             {
                 case (DataTypeInteger):
                     _oValueType = DataTypeInteger;
+                    if (data.Length > 0 && data[0] < 0)
+                        _oValueInt = -1;
                     for (int i = 0; i < data.Length; i++)
                     {
-                        // The integer is built big-endian with each byte taken as unsigned, so a
-                        // negative INTEGER comes out as a large positive value, and more than four
-                        // bytes overflows.
+                        // The integer is built big-endian from a sign-extended start, with each
+                        // byte then taken as unsigned, and more than four bytes overflows.
                         _oValueInt <<= 8;
                         if (data[i] < 0)
                             _oValueInt += (data[i] & 0x7f) + 128;
