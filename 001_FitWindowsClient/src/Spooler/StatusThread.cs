@@ -120,9 +120,9 @@ namespace Fit.Windows.Client.Spooler
             state = obj_mib[0].OValueInt;
             // Only the first octet of hrPrinterDetectedErrorState is read. In the Host Resources
             // MIB its bits run from the high bit down: 128 lowPaper, 64 noPaper, 32 lowToner, 16
-            // noToner, 8 doorOpen, 4 jammed, 2 offline, 1 serviceRequested. The value must hold at
-            // least one byte.
-            detected_state = obj_mib[1].OValueBytes[0];
+            // noToner, 8 doorOpen, 4 jammed, 2 offline, 1 serviceRequested. An empty value is
+            // read as no error bits.
+            detected_state = obj_mib[1].OValueBytes.Length > 0 ? obj_mib[1].OValueBytes[0] : 0;
             this.Logger.Debug(string.Format("{0}hrPrinterDetectedErrorState=[{1}]", sMethodName, detected_state));
 
             // hrPrinterStatus values are 3 idle, 4 printing and 5 warmup. Anything else, such as
