@@ -117,9 +117,13 @@ namespace Fit.Windows.Client.Util
                 string[] slst = str.Split(STR_SEMICOLON.ToCharArray());
                 foreach ( string s0 in slst )
                 {
-                    // Every ';'-separated segment must contain '='. A segment without one,
-                    // including the empty segment after a trailing ';', makes Substring throw.
+                    // A ';'-separated segment without '=', including the empty segment after a
+                    // trailing ';', is skipped.
                     int iPos = s0.IndexOf(STR_EQUALE);
+                    if ( iPos < 0 )
+                    {
+                        continue;
+                    }
                     string sName = s0.Substring(0, iPos);
                     // Only the first '=' splits the pair, so "a=b=c" gives key "a" and value
                     // "b=c". A repeated key keeps the last value.
