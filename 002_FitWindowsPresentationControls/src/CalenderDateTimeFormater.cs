@@ -197,6 +197,7 @@ namespace Fit.Windows.Presentation.Controls
                     this.replaceDatePosition = 0;
                     this.replaceDateLength = 2;
                     replaceDateStrings = new Dictionary<String, KeyValuePair<string, bool>>();
+                    replaceDateStrings.Add("r", new KeyValuePair<string,bool>("令和", true));
                     replaceDateStrings.Add("h", new KeyValuePair<string,bool>("平成", true));
                     replaceDateStrings.Add("s", new KeyValuePair<string,bool>("昭和", true));
                     replaceDateStrings.Add("t", new KeyValuePair<string,bool>("大正", true));
@@ -217,6 +218,7 @@ namespace Fit.Windows.Presentation.Controls
                     this.replaceDatePosition = 0;
                     this.replaceDateLength = 2;
                     replaceDateStrings = new Dictionary<String, KeyValuePair<string, bool>>();
+                    replaceDateStrings.Add("r", new KeyValuePair<string, bool>("令和", true));
                     replaceDateStrings.Add("h", new KeyValuePair<string, bool>("平成", true));
                     replaceDateStrings.Add("s", new KeyValuePair<string, bool>("昭和", true));
                     replaceDateStrings.Add("t", new KeyValuePair<string, bool>("大正", true));
