@@ -245,9 +245,9 @@ namespace Fit.Windows.Presentation.Controls.Docking
                         this.lastPanel.Width = System.Math.Truncate(System.Math.Max(this.parentPanel.ActualWidth - this.firstPanel.Width - Constants.SpliterLength, Constants.ResizeLimit));
                     }
                 }
-                // In a side-by-side split only the first panel's height is set here. The
-                // cross-axis size of the last panel changes only when the parent resizes later.
+                // In a side-by-side split both panels take the parent's height here.
                 this.firstPanel.Height = System.Math.Truncate(this.parentPanel.ActualHeight);
+                this.lastPanel.Height = System.Math.Truncate(this.parentPanel.ActualHeight);
             }
             else
             {
@@ -284,6 +284,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 }
 
                 this.firstPanel.Width = System.Math.Truncate(this.parentPanel.ActualWidth);
+                this.lastPanel.Width = System.Math.Truncate(this.parentPanel.ActualWidth);
             }
             this.parentPanel.SizeChanged += new SizeChangedEventHandler(parentPanel_SizeChanged);
         }
