@@ -142,8 +142,8 @@ namespace Fit.Windows.Presentation.Controls.Docking {
                     if (dockingManager != null && wParam.ToInt32() == HTCAPTION) {
                         isDrag = true;
                         //当前浮动Window的启始位置
-                        short xPos = (short)(lParam.ToInt32());
-                        short yPos = (short)(lParam.ToInt32() >> 16);
+                        short xPos = (short)((int)lParam.ToInt64());
+                        short yPos = (short)((int)lParam.ToInt64() >> 16);
                         startPoint = new Point(xPos, yPos);
 
                         handled = true;
@@ -152,8 +152,8 @@ namespace Fit.Windows.Presentation.Controls.Docking {
                 case WM_NCMOUSEMOVE:
                     if (dockingManager != null && wParam.ToInt32() == HTCAPTION) {
                         if (isDrag) {
-                            short xPos = (short)(lParam.ToInt32());
-                            short yPos = (short)(lParam.ToInt32() >> 16);
+                            short xPos = (short)((int)lParam.ToInt64());
+                            short yPos = (short)((int)lParam.ToInt64() >> 16);
 
                             // The first caption move after a press hands the drag over once,
                             // passing the cursor position and its offset from the window's
