@@ -307,7 +307,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 // mouse move.
                 if (this.separator.Cursor == Cursors.SizeWE || this.separator.Cursor == Cursors.SizeNS)
                 {
-                    this.dragStartPos = e.GetPosition(this);
+                    this.dragStartPos = e.GetPosition(this.mainPanel);
                     // Capture keeps move and up events coming while the pointer leaves the panel
                     // during a drag.
                     this.separator.CaptureMouse();
