@@ -66,7 +66,7 @@ namespace Fit.Windows.Presentation.Controls.Helper
         {
             var detail = ((GeometryHitTestResult)result).IntersectionDetail;
             // A hit with an empty intersection leaves the result from the filter untouched.
-            if (!detail.Equals(IntersectionDetail.Empty))
+            if (!detail.Equals(IntersectionDetail.Empty) && type.IsInstanceOfType(result.VisualHit))
             {
                 hitResult = result.VisualHit;
             }
