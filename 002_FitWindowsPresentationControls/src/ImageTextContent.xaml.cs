@@ -78,7 +78,7 @@ namespace Fit.Windows.Presentation.Controls
             ImageTextContent itc = (ImageTextContent)d;
             // The greyscale copy is built once per Source, before RefreshSource, because the
             // disabled branch of RefreshSource reads it.
-            itc.enabledSource = itc.GetEnabledSource();
+            itc.enabledSource = itc.Source is BitmapSource ? (System.Windows.Media.ImageSource)itc.GetEnabledSource() : itc.Source;
             itc.RefreshSource();
             itc.SetContainer();
         }
@@ -145,8 +145,7 @@ namespace Fit.Windows.Presentation.Controls
         {
             if (Source is null)
                 return null;
-            // Source must be a BitmapSource here. Other ImageSource types, such as a DrawingImage,
-            // fail this cast.
+            // Source must be a BitmapSource here; the caller uses any other ImageSource as it is.
             return new System.Windows.Media.Imaging.FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Gray32Float, null, 0);
         }
         private System.Windows.Media.ImageSource enabledSource = null;
@@ -160,9 +159,9 @@ namespace Fit.Windows.Presentation.Controls
             // The 5-unit gap appears only when both image and text are shown, on the image edge
             // that faces the text. For Left this is the right margin.
             int _margin = 0;
-            if (Source != null && !Text.Equals(string.Empty))
+            if (Source != null && !string.IsNullOrEmpty(Text))
                 _margin = 5;
-            if (!Text.Equals(string.Empty))
+            if (!string.IsNullOrEmpty(Text))
             {
                 switch (ImagePosition)
                 {
