@@ -86,9 +86,8 @@ namespace Fit.Windows.Presentation.Controls
                 imageSource = value;
                 SetContainer();
                 // The grey copy is built once per source change, not on every enable toggle.
-                // GetEnabledImage casts the source to BitmapSource, so any other non-null
-                // ImageSource throws InvalidCastException here.
-                enabledimageSource = imageSource == null ? null : GetEnabledImage();
+                // GetEnabledImage needs a BitmapSource; any other ImageSource is used as it is.
+                enabledimageSource = imageSource is BitmapSource ? (ImageSource)GetEnabledImage() : imageSource;
                 SetImage();
             }
         }
