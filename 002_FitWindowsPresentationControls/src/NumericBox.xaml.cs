@@ -261,7 +261,7 @@ namespace Fit.Windows.Presentation.Controls {
         /// 아이템
         ///
         public IList<decimal> Items {
-            get { return ( IList<decimal> )GetValue( ItemsSourceProperty ); }
+            get { return GetValue( ItemsSourceProperty ) as IList<decimal>; }
         }
         ///
         /// 아이템
