@@ -142,6 +142,13 @@ namespace Tests
                 var lines = File.ReadAllLines(map).Select(l => l.TrimStart('\uFEFF')).ToList();
                 Assert.Equal(new[] { "[Printer A]", "Tray1=15", "Manual=4", "", "[Printer B]", "Auto=7", "" }, lines);
 
+                // one object holding both printers
+                File.Delete(map);
+                data = await Send(Load(), HttpMethod.Post, "/traymap", "traymap={\"Printer C\":{\"Tray2\":\"1\",\"Manual\":\"4\"},\"Printer D\":{\"Auto\":\"7\"}}");
+                Assert.Equal(StatusCode.Success, data.status);
+                lines = File.ReadAllLines(map).Select(l => l.TrimStart('\uFEFF')).ToList();
+                Assert.Equal(new[] { "[Printer C]", "Tray2=1", "Manual=4", "", "[Printer D]", "Auto=7", "" }, lines);
+
                 data = await Send(Load(), HttpMethod.Post, "/traymap", "traymap=x");
                 Assert.Equal(StatusCode.UpdateTraymap_Error, data.status);
             }

@@ -635,11 +635,11 @@ namespace Module.Setting
                 Char c2 = ':';
 
                 string str = traymap.Replace("\"", "");
-                // Expects {"Printer":{"k":"v",...},...}. The outer braces are stripped, then
-                // entries are split on "},{"; the first entry keeps its trailing '}', which is
-                // removed next.
+                // Expects {"Printer":{"k":"v",...},...}, or such objects joined by ",". The outer
+                // braces are stripped, then entries are split on "},{" or "},"; the braces an
+                // entry keeps are removed next.
                 str = str.Substring(1, str.Length - 2);
-                string[] trays = str.Split(new[] { "},{" }, StringSplitOptions.None);
+                string[] trays = str.Split(new[] { "},{", "}," }, StringSplitOptions.None);
 
                 for (int i = 0; i < trays.Length; i++)
                 {
@@ -648,9 +648,9 @@ namespace Module.Setting
                     string key = trays[i].Substring(0, num);
                     //子要素Query
                     string value = trays[i].Substring(num + 1);
-                    // Removes the inner braces. This only works because each printer entry keeps
-                    // exactly one '{' and one '}' after the outer split.
-                    value = value.Substring(1, value.Length-2);
+                    // Removes the inner braces: the leading '{' and, on the last entry or on
+                    // joined objects, the trailing '}'.
+                    value = value.TrimStart('{').TrimEnd('}');
 
                     //子要素のQueryから、子要素をkeyValueへ分割
                     string[] bins = value.Split(c1);
