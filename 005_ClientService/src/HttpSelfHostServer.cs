@@ -93,10 +93,33 @@ namespace ClientService
                         {
                             cancellationToken.ThrowIfCancellationRequested();
                             var contextTask = this.GetContextAsync(cancellationToken);
-                            contextTask.ContinueWith(task =>
+                            contextTask.ContinueWith(async task =>
                             {
-                                var context = task.Result;
-                                return this.ProcessContext(context, cancellationToken);
+                                IHttpContext context = null;
+                                try
+                                {
+                                    context = task.Result;
+                                    await this.ProcessContext(context, cancellationToken);
+                                }
+                                catch (Exception e)
+                                {
+                                    logger.Warn("process request error");
+                                    ExceptionLog.detailLog(logger, e);
+                                    if (context != null)
+                                    {
+                                        try
+                                        {
+                                            using (var errorResponse = new HttpResponseMessage(HttpStatusCode.InternalServerError) { Content = new StringContent("internal server error") })
+                                            {
+                                                await context.SendResponse(errorResponse);
+                                            }
+                                        }
+                                        catch (Exception se)
+                                        {
+                                            ExceptionLog.detailLog(logger, se);
+                                        }
+                                    }
+                                }
                             }, cancellationToken);
 
                             // wait about 10 sec
