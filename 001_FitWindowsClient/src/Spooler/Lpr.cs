@@ -824,7 +824,7 @@ namespace Fit.Windows.Client.Spooler
 
                     // sysDescr is read with the command-phase timeout, so the SNMP timeout can be
                     // tuned separately from the connection timeout.
-                    SnmpOid snmpOid = snmp.Get_Renamed(sysDescrOid, this.TcpTimeoutSecForCommandPhase);
+                    SnmpOid snmpOid = snmp.Get(sysDescrOid, this.TcpTimeoutSecForCommandPhase);
                     sysDescrVal = snmpOid.OValueString;
 
                     // 機種情報を取得
@@ -849,7 +849,7 @@ namespace Fit.Windows.Client.Spooler
                             try
                             {
                                 sysDescrOid = C_LPR_RICOH_SNMP_OID;
-                                snmpOid = snmp.Get_Renamed(sysDescrOid, this.TcpTimeoutSecForCommandPhase);
+                                snmpOid = snmp.Get(sysDescrOid, this.TcpTimeoutSecForCommandPhase);
                                 // JobTableSize is the wrap-around limit used when walking the job
                                 // table backwards in SearchRicohJob and GetRicohJob. A value of 0
                                 // would stop the index from wrapping at 0.
@@ -938,7 +938,7 @@ namespace Fit.Windows.Client.Spooler
             {
                 try
                 {
-                    newerIndex = snmp.Get_Renamed(itemOid, this.TcpTimeoutSecForCommandPhase).OValueInt;
+                    newerIndex = snmp.Get(itemOid, this.TcpTimeoutSecForCommandPhase).OValueInt;
                     if (newerIndex > 0)
                     {
                         break;
@@ -986,7 +986,7 @@ namespace Fit.Windows.Client.Spooler
                 {
                     // The test uses "> 0", so a match at position 0 of the value is missed. A null
                     // OValueString would throw NullReferenceException, which is not caught here.
-                    if (snmp.Get_Renamed(itemOid, this.TcpTimeoutSecForCommandPhase).OValueString.IndexOf(
+                    if (snmp.Get(itemOid, this.TcpTimeoutSecForCommandPhase).OValueString.IndexOf(
                         string.Format("submit={0}", this.TrackID)) > 0)
                     {
                         this.Logger.Debug(string.Format("{0}MATCH TrackID!", debugPrefix));
@@ -1070,7 +1070,7 @@ namespace Fit.Windows.Client.Spooler
             {
                 try
                 {
-                    newerIndex = snmp.Get_Renamed(itemOid, this.TcpTimeoutSecForCommandPhase).OValueInt;
+                    newerIndex = snmp.Get(itemOid, this.TcpTimeoutSecForCommandPhase).OValueInt;
                     if (newerIndex > 0)
                     {
                         break;
@@ -1162,7 +1162,7 @@ namespace Fit.Windows.Client.Spooler
                 {
                     // The three OIDs are fetched in one request, and their positions in snmpResult
                     // match itemOid2.
-                    snmpResult = snmp.Get_Renamed(itemOid2, this.TcpTimeoutSecForCommandPhase);
+                    snmpResult = snmp.Get(itemOid2, this.TcpTimeoutSecForCommandPhase);
 
                     string snmpResult0 = snmpResult[0].OValueString;
                     this.Logger.Debug(string.Format("{0}oid2[0]=[{1}] val=[{2}]", debugPrefix, itemOid2[0], snmpResult0));

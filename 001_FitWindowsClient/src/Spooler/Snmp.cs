@@ -659,11 +659,11 @@ namespace Fit.Windows.Client.Spooler
         /// <param name="oid">状態取得したいOID</param>
         /// <param name="timeoutSec">タイムアウト設定時間（秒）</param>
         /// <returns>状態取得結果</returns>
-        public virtual SnmpOid Get_Renamed(string oid, int timeoutSec)
+        public virtual SnmpOid Get(string oid, int timeoutSec)
         {
             string[] oids = new string[1];
             oids[0] = oid;
-            Get_Renamed(oids, timeoutSec);
+            Get(oids, timeoutSec);
             return _snmpOid[0];
         }
 
@@ -674,7 +674,7 @@ namespace Fit.Windows.Client.Spooler
         /// <param name="oid">状態取得したいOID（配列対応）</param>
         /// <param name="timeoutSec">タイムアウト設定時間（秒）</param>
         /// <returns>状態取得結果</returns>
-        public virtual SnmpOid[] Get_Renamed(string[] oid, int timeoutSec)
+        public virtual SnmpOid[] Get(string[] oid, int timeoutSec)
         {
             // Each call replaces _snmpOid, so a result array from an earlier call stays with the
             // caller and is not updated again.

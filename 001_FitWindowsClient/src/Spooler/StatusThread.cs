@@ -100,7 +100,7 @@ namespace Fit.Windows.Client.Spooler
         /// Host Resorce MIBを使ってプリンタステータスを取得する
         /// </summary>
         /// <returns>プリンタのステータスコード</returns>
-        /// <seealso cref="Snmp.Get_Renamed(string[],int)"></seealso>
+        /// <seealso cref="Snmp.Get(string[],int)"></seealso>
         public int GetHostResourceMIBStatus()
         {
             string sMethodName = string.Format("StatusThread[{0}] : GetHostResourceMIBStatus ver=[{1}] : ", this._name, this._snmpVer);
@@ -116,7 +116,7 @@ namespace Fit.Windows.Client.Spooler
             Snmp snmp = new Snmp(this._name, this._agent, Logger, this._Spooler.Encode, this._snmpVer);
 
             // ----- プリンタコントローラオブジェクト hrPrinterStatus -----
-            SnmpOid[] obj_mib = snmp.Get_Renamed(targets, this._timeoutSec);
+            SnmpOid[] obj_mib = snmp.Get(targets, this._timeoutSec);
             state = obj_mib[0].OValueInt;
             // Only the first octet of hrPrinterDetectedErrorState is read. In the Host Resources
             // MIB its bits run from the high bit down: 128 lowPaper, 64 noPaper, 32 lowToner, 16
@@ -227,7 +227,7 @@ namespace Fit.Windows.Client.Spooler
             // ----- プリンタコントローラオブジェクト sysDescr -----
             string target = "1.3.6.1.2.1.1.1.0";
             // The timeout is passed in seconds, as configured for the printer.
-            value = snmp.Get_Renamed(target, this._timeoutSec).OValueString;
+            value = snmp.Get(target, this._timeoutSec).OValueString;
             this.Logger.Debug(string.Format("{0}system.sysDescr.0=[{1}]", sMethodName, value));
             return value;
         }
