@@ -8,17 +8,17 @@ namespace Fit.Windows.Client.Util
 		/// </summary>
 		public static class StringUtil
     {
-				/// <vmmary>ダブル  クオテーションの文字</vmmary>
+				/// <summary>ダブル  クオテーションの文字</summary>
         private const string STR_DOUBLE_QUATEATION = "\"";
-				/// <vmmary>シングルクオテーションの文字</vmmary>
+				/// <summary>シングルクオテーションの文字</summary>
         private const string STR_SINGLE_QUATEATION = "'";
-				/// <vmmary>ブランクの文字</vmmary>
+				/// <summary>ブランクの文字</summary>
         private const string STR_BLANK = "";
-				/// <vmmary>イコールの文字</vmmary>
+				/// <summary>イコールの文字</summary>
         private const string STR_EQUALE = "=";
-				/// <vmmary>エスケープイコールの文字</vmmary>
+				/// <summary>エスケープイコールの文字</summary>
         private const string STR_EQUALE_ESC = "&equ;";
-				/// <vmmary>セミコロンの文字</vmmary>
+				/// <summary>セミコロンの文字</summary>
         private const string STR_SEMICOLON = ";";
 
 				/// <summary>
