@@ -220,7 +220,7 @@ namespace Fit.Windows.Client.Spooler
             // Runtime state starts as not ready, not printing, with no error or warning and no
             // device description.
             this.IsReady = false;
-            this.Status = 32767; // STATUS_UNKNOWN
+            this.Status = StatusCode.PRINTER_STATUS_UNKNOWN;
             this.IsPrinting = false;
             this.IsError = false;
             this.IsWarning = false;

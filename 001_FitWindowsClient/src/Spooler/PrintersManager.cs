@@ -345,7 +345,7 @@ namespace Fit.Windows.Client.Spooler
                         // 32767 is returned when the spooler reports no such printer. Callers
                         // cannot tell this from a real status of 32767, and it would fall into the
                         // error band if it were passed to SetPrinterStatus.
-                        return System.Convert.ToInt32(32767);
+                        return StatusCode.PRINTER_STATUS_UNKNOWN;
                     }
                     this.Logger.Debug(string.Format("{0}Acquired the status of the printer", name));
                     return this[sPrinterName].Status;
@@ -593,15 +593,15 @@ namespace Fit.Windows.Client.Spooler
                     // Protocol 0 turns monitoring off. Print protocols 4, 6 and -1 also never get
                     // monitoring, whatever status protocol is asked for. Every other combination
                     // turns monitoring on.
-                    if (iStatusProtocol == 0)
+                    if (iStatusProtocol == PrinterConstants.STATUS_PROTOCOL_NOT_USE)
                     {
                          this[sPrinterName].IsWatchStatus = false;
                         this.Logger.Debug(string.Format("{0}Do not monitor the status.",
                             name));
                     }
-                    else if ((this[sPrinterName].PrintProtocol == 4) ||
-                        (this[sPrinterName].PrintProtocol == 6) ||
-                        (this[sPrinterName].PrintProtocol == -1))
+                    else if ((this[sPrinterName].PrintProtocol == PrinterConstants.PRINT_PROTOCOL_IMAGE) ||
+                        (this[sPrinterName].PrintProtocol == PrinterConstants.PRINT_PROTOCOL_WIN_SPOOLER) ||
+                        (this[sPrinterName].PrintProtocol == PrinterConstants.PRINT_PROTOCOL_TRASH))
                     {
                          this[sPrinterName].IsWatchStatus = false;
 

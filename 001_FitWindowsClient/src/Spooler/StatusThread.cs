@@ -129,33 +129,33 @@ namespace Fit.Windows.Client.Spooler
             // other or unknown, is decided by the error bits alone.
             switch (state)
             {
-                case 4: // printing
+                case PrinterConstants.hrPrinterStatus_printing:
                     // 32768 is the printing flag, not a normal status code. RunThred reads it into
                     // IsPrinting and then masks the status before storing it.
                     status = 32768;
                     this.Logger.Debug(string.Format("{0}status=[Idle(Printing)]", sMethodName));
                     break;
-                case 3: // idle == 3
+                case PrinterConstants.hrPrinterStatus_idle:
                     // While idle, only the near-empty warnings are checked. If both are set
                     // (32|128 = 160), toner near empty (12) wins over paper near empty (11).
                     if ((detected_state & 32) != 0)
                     {
-                        status = 12;
+                        status = PRINTER_STATUS_TONER_NEAR_EMPTY;
                         this.Logger.Debug(string.Format("{0}status=[Toner near empty]", sMethodName));
                     }
                     else if ((detected_state & 128) != 0)
                     {
-                        status = 11;
+                        status = PRINTER_STATUS_PAPER_NEAR_EMPTY;
                         this.Logger.Debug(string.Format("{0}status=[Paper near empty]", sMethodName));
                     }
                     else
                     {
-                        status = 0;
+                        status = PRINTER_STATUS_IDLE;
                         this.Logger.Debug(string.Format("{0}status=[Idle]", sMethodName));
                     }
                     break;
-                case 5: // warmup
-                    status = 13;
+                case PrinterConstants.hrPrinterStatus_warmup:
+                    status = PRINTER_STATUS_WARMING_UP;
                     this.Logger.Debug(string.Format("{0}status=[Warm Up]", sMethodName));
                     break;
 
@@ -164,47 +164,47 @@ namespace Fit.Windows.Client.Spooler
                     // With both jam and cover open (4|8 = 12), only paper jam (103) is reported.
                     if ((detected_state & 4) != 0)
                     {
-                        status = 103;
+                        status = PRINTER_STATUS_PAPER_JAM;
                         this.Logger.Debug(string.Format("{0}status=[Paper jam]", sMethodName));
                     }
                     else if ((detected_state & 8) != 0)
                     {
-                        status = 106;
+                        status = PRINTER_STATUS_COVER_OPEN;
                         this.Logger.Debug(string.Format("{0}status=[Cover open]", sMethodName));
                     }
                     else if ((detected_state & 64) != 0)
                     {
-                        status = 102;
+                        status = PRINTER_STATUS_PAPER_EMPTY;
                         this.Logger.Debug(string.Format("{0}status=[Paper empty]", sMethodName));
                     }
                     else if ((detected_state & 16) != 0)
                     {
-                        status = 104;
+                        status = PRINTER_STATUS_TONER_EMPTY;
                         this.Logger.Debug(string.Format("{0}status=[Toner empty]", sMethodName));
                     }
                     else if ((detected_state & 1) != 0)
                     {
                         // For protocol 2 the serviceRequested bit is reported as power save (1).
                         // For protocol 1 it is reported as service call (107).
-                        if (this._protocol == 2)
+                        if (this._protocol == PrinterConstants.STATUS_PROTOCOL_HOST_RESOURCE_MIB_SERVICECALL_TO_POWERSAVE)
                         {
-                            status = 1;
+                            status = PRINTER_STATUS_POWERSAVE;
                             this.Logger.Debug(string.Format("{0}status=[Power save]", sMethodName));
                         }
                         else
                         {
-                            status = 107;
+                            status = PRINTER_STATUS_SERVICE_CALL;
                             this.Logger.Debug(string.Format("{0}status=[Service call]", sMethodName));
                         }
                     }
                     else if ((detected_state & 2) != 0)
                     {
-                        status = 101;
+                        status = PRINTER_STATUS_OFFLINE;
                         this.Logger.Debug(string.Format("{0}status=[Offline]", sMethodName));
                     }
                     else
                     {
-                        status = 0;
+                        status = PRINTER_STATUS_IDLE;
                         this.Logger.Debug(string.Format("{0}status=[Other-->Idle]", sMethodName));
                     }
                     break;
@@ -356,7 +356,7 @@ namespace Fit.Windows.Client.Spooler
                         int _protocol_cv = this._protocol;
                         // For any other protocol no SNMP status is fetched. The previous value is
                         // carried forward and only has the flag logic below applied to it again.
-                        if (_protocol_cv == 1 || _protocol_cv == 2)
+                        if (_protocol_cv == PrinterConstants.STATUS_PROTOCOL_HOST_RESOURCE_MIB || _protocol_cv == PrinterConstants.STATUS_PROTOCOL_HOST_RESOURCE_MIB_SERVICECALL_TO_POWERSAVE)
                         {
                             previous_status = GetHostResourceMIBStatus();
                         }
