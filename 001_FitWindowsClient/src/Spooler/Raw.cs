@@ -453,7 +453,7 @@ namespace Fit.Windows.Client.Spooler
                         var s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         // The chosen port is bound locally, then the printer's port is connected.
                         // A failed Bind or Connect tries the next port.
-                        s.Bind(new IPEndPoint(IPAddress.Any, (int)portNo));
+                        s.Bind(new IPEndPoint(IPAddress.Any, portNo));
                         s.Connect(new IPEndPoint(IpAdder, port));
 
                         nws = new NetworkStream(s, true);

@@ -591,7 +591,7 @@ namespace Fit.Windows.Client.Spooler
                         sb.Append(val2.Substring(val2.Length - 2) + " ");
                         if (data[i + j] < 0x20)
                         {
-                            asc += '.'.ToString();
+                            asc += '.';
                         }
                         else
                         {

@@ -230,7 +230,7 @@ namespace Fit.Windows.Client.Spooler
 
             // The original text is kept as given, named or numeric, while only the extracted form
             // is checked and encoded.
-            _oidOriginalString = new StringBuilder(oid).ToString();
+            _oidOriginalString = oid;
             _oidExtractedString = ExtractOid(_oidOriginalString);
 
             this.Logger = logger;
@@ -263,13 +263,13 @@ namespace Fit.Windows.Client.Spooler
             try
             {
                 String ctrl = oid.Substring(0, oid.IndexOf('.'));
-                String fortune = oid.Substring(oid.IndexOf('.'));
+                String rest = oid.Substring(oid.IndexOf('.'));
                 // The array is two-dimensional, so Length counts every cell; dividing by 3 gives
                 // the row count, for example 16 rows times 3 columns is 48 cells.
                 for (int i = 0; i < objectIdentifiers.Length / 3; i++)
                 {
                     if (ctrl.Equals(objectIdentifiers[i, 0], StringComparison.CurrentCultureIgnoreCase))
-                        return ExtractOid(objectIdentifiers[i, 1] + fortune);
+                        return ExtractOid(objectIdentifiers[i, 1] + rest);
                 }
             }
             catch (ArgumentOutOfRangeException)
