@@ -154,17 +154,17 @@ namespace Fit.Windows.Client.Print
         public const string C_PROPERTIES_TRAYMAP = "Traymap";
 
         /// <summary>
-        /// Properties KEY: ダイレクトローカル印刷、ダイレクトネット印刷の制御する場合に指定する。(Reports7Part2で対応)
+        /// Properties KEY: ダイレクトローカル印刷、ダイレクトネット印刷の制御する場合に指定する。
         /// </summary>
         public const string C_PROPERTIES_RAWPRINT_TYPE = "RawPrintType";
 
         /// <summary>
-        /// Properties KEY: 印刷ページを制御する場合に指定する。(Reports7Part2で対応)
+        /// Properties KEY: 印刷ページを制御する場合に指定する。
         /// </summary>
         public const string C_PROPERTIES_PRINTPAGES = "PrintPages";
 
         /// <summary>
-        /// Properties KEY: 印刷部数を制御する場合に指定する。(AWPS6_RB2で対応)
+        /// Properties KEY: 印刷部数を制御する場合に指定する。
         /// </summary>
         public const string C_PROPERTIES_COPIES = "Copies";
     }

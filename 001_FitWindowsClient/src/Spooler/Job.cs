@@ -101,7 +101,7 @@ namespace Fit.Windows.Client.Spooler
         }
 
         /// <summary>
-        /// 変数値を設定する bbdd-h0009
+        /// 変数値を設定する
         /// </summary>
         public bool IsStartingThread
         {
@@ -119,7 +119,7 @@ namespace Fit.Windows.Client.Spooler
         }
 
         /// <summary>
-        /// 変数値を設定する sup-chg_task-l0007
+        /// 変数値を設定する
         /// </summary>
         public long ReceivedLength
         {
@@ -135,7 +135,7 @@ namespace Fit.Windows.Client.Spooler
         }
 
         /// <summary>
-        /// 変数値を設定する bbdd-h0009
+        /// 変数値を設定する
         /// </summary>
         public bool EndOfStream
         {
@@ -265,7 +265,7 @@ namespace Fit.Windows.Client.Spooler
         }
 
         /// <summary>
-        /// 現在の印刷状態を取得する bbdd-h0009
+        /// 現在の印刷状態を取得する
         /// </summary>
         public bool IsPrinting
         {
@@ -283,7 +283,7 @@ namespace Fit.Windows.Client.Spooler
         }
 
         /// <summary>
-        /// LPRスレッドを取得する これはスレッドにするtask-l0002
+        /// LPRスレッドを取得する これはスレッドにする
         /// </summary>
         public LprThread LprThread
         {

@@ -271,16 +271,16 @@ namespace Fit.Windows.Client.Spooler
             /* 各種定義情報取得 */
             Logger.Debug(string.Format("{0}Processing Start", sMethodname));
             Logger.Debug(string.Format("{0}Delete No.{1}({2})", sMethodname, iDocNo, this[iDocNo].DocName));
-            /* 印刷中か判定 bbdd-h0009 */
+            /* 印刷中か判定 */
             if (job.IsPrinting)
             {
-                /* Thread動作不正が判明のため、変更　2009/9/15  実施日付白紙 bbdd-s0017 */
+                /* Thread動作不正が判明のため、変更 */
                 Logger.Debug(string.Format("{0}Delete No.{1}/DocName={2} Print interruption", sMethodname, iDocNo, job.DocName));
                 // The interrupt is asked for first. The job then stays in the list until its
                 // thread clears IsPrinting.
-                PrintCancel(job.DocNo); /* 印刷中断処理bbdd-h0009-s0045 */
+                PrintCancel(job.DocNo); /* 印刷中断処理 */
 
-                /* 印刷スレッドの処理が完全に完了するまで待つ bbdd-h0009-s0043 */
+                /* 印刷スレッドの処理が完全に完了するまで待つ */
                 while (job.IsPrinting)
                 {
                     try
@@ -481,7 +481,7 @@ namespace Fit.Windows.Client.Spooler
         }
 
         /// <summary>
-        /// ジョブの印刷を停止する bbdd-h0009
+        /// ジョブの印刷を停止する
         /// </summary>
         /// <param name="iDocNo">DocNo</param>
         internal void ClearPrinteing(int iDocNo)
@@ -506,7 +506,7 @@ namespace Fit.Windows.Client.Spooler
                     {
                         Logger.Debug(string.Format("{0}Job existed.", sMethodname));
                         /* ジョブ情報取得 */
-                        this[iDocNo].IsPrinting = false; /* 印刷停止 → ジョブの削除はスレッドにて bbdd-h0009 */
+                        this[iDocNo].IsPrinting = false; /* 印刷停止 → ジョブの削除はスレッドにて */
                     }
                 }
                 catch (System.Exception e)
@@ -515,7 +515,7 @@ namespace Fit.Windows.Client.Spooler
                     throw new System.Exception();
                 }
             }
-            /* ↑スレッドストップは呼び出した側で実行中  実施日付未決 bbdd-s0019 */
+            /* ↑スレッドストップは呼び出した側で実行中 */
             Logger.Debug(string.Format("{0}Processing End", sMethodname));
         }
 
@@ -551,7 +551,7 @@ namespace Fit.Windows.Client.Spooler
             new System.Threading.Thread(this[iDocNo].LprThread.RunThread).Start(); /* ← スレッドを起動 */
             // This is set after Start, so PrintInterrupt skips a job whose thread has only just
             // started.
-            this[iDocNo].IsStartingThread = true; //bbdd-h0009
+            this[iDocNo].IsStartingThread = true;
             Logger.Debug(string.Format("{0}State change Thread start.", sMethodname));
             Logger.Debug(string.Format("{0}Processing End", sMethodname));
         }
@@ -612,7 +612,7 @@ namespace Fit.Windows.Client.Spooler
                 try
                 {
                     Logger.Debug(string.Format("{0}ThreadSleep={1}", sMethodname, 200));
-                    Thread.Sleep(200);  /* ここで待っている間に url-l0002 がやってくるかも */
+                    Thread.Sleep(200);
                 }
                 catch (ThreadInterruptedException e)
                 {

@@ -1512,7 +1512,7 @@ namespace Fit.Windows.Client.Spooler
             this.SerialNo = null;
             this.IsSentCtrlFile = false;
 
-            // 1-1.変数定義
+            // 変数定義
             int i = 0;
             NetworkStream nws = null;
             PrintDataParser pdp = new PrintDataParser(job.DocStream, this.Logger);
@@ -1525,8 +1525,8 @@ namespace Fit.Windows.Client.Spooler
 
             try
             {
-                // 1-2.ネットワーク接続処理 2.コマンド処理(印刷に必要な情報を登録) 3.データ送信フェーズの繰り返し
-                // 2-1.NACK時リトライ回数繰り返す
+                // ネットワーク接続処理、コマンド処理(印刷に必要な情報を登録)、データ送信フェーズの繰り返し
+                // NACK時リトライ回数繰り返す
                 for (i = 0; i < this.MaxNackRetry; i++)
                 {
                     // NackリトライであればNackRetryIntervalSecだけwaitする
