@@ -154,7 +154,7 @@ namespace Fit.Windows.Client.Print
                         Logger.Debug(string.Format("ppDevMode:{0}", devMode));
                         // Mode 2 is DM_OUT_BUFFER: the driver fills devMode with its current
                         // settings, using the size returned by the mode-0 query.
-                        result = Win32Wrapper.DocumentProperties(IntPtr.Zero, hPrinter, pcPrinterName, devMode, IntPtr.Zero, 2);
+                        result = Win32Wrapper.DocumentProperties(IntPtr.Zero, hPrinter, pcPrinterName, devMode, IntPtr.Zero, Win32Wrapper.DM_OUT_BUFFER);
                         if (result < 0)
                         {
                             int errorCode = Marshal.GetLastWin32Error();
@@ -203,7 +203,7 @@ namespace Fit.Windows.Client.Print
                     }
                     devModeIn = Marshal.AllocHGlobal(iBufSize);
                     Logger.Debug(string.Format("ptrIn:{0}", devModeIn));
-                    result = Win32Wrapper.DocumentProperties(IntPtr.Zero, hPrinter, pcPrinterName, devModeIn, IntPtr.Zero, 2);
+                    result = Win32Wrapper.DocumentProperties(IntPtr.Zero, hPrinter, pcPrinterName, devModeIn, IntPtr.Zero, Win32Wrapper.DM_OUT_BUFFER);
                     if (result < 0)
                     {
                         int errorCode = Marshal.GetLastWin32Error();
@@ -259,10 +259,10 @@ namespace Fit.Windows.Client.Print
                 devModeOut_t = Marshal.AllocHGlobal(num2);
                 // Flags: DM_IN_BUFFER (8) and DM_OUT_BUFFER (2), plus DM_IN_PROMPT (4) only when a
                 // window is given, so with hWnd the driver dialog can change the settings.
-                result = Win32Wrapper.DocumentProperties(hWnd, hPrinter, pcPrinterName, buffer_devMode_out, buffer_devMode_in, ((hWnd == IntPtr.Zero) ? 0 : 4) | 8 | 2);
+                result = Win32Wrapper.DocumentProperties(hWnd, hPrinter, pcPrinterName, buffer_devMode_out, buffer_devMode_in, ((hWnd == IntPtr.Zero) ? 0 : Win32Wrapper.DM_IN_PROMPT) | Win32Wrapper.DM_IN_BUFFER | Win32Wrapper.DM_OUT_BUFFER);
                 // Any result other than IDOK (1), including a cancelled prompt or an error, falls
                 // back to the unmerged input so the page still prints with the computed settings.
-                if (result != 1)
+                if (result != Win32Wrapper.IDOK)
                 {
                     buffer_devMode_out = (byte[])buffer_devMode_in.Clone();
                 }

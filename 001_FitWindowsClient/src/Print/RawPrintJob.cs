@@ -393,13 +393,13 @@ namespace Fit.Windows.Client.Print
                     {
                         int status = PrinterInfo.GetJobStatus(hPrinter, PrintJobID, Logger);
                         Logger.Debug(String.Format("status = [{0}]", status));
-                        // Bit 2 marks a paused job and bit 4 a job being deleted in the spooler
-                        // status; either one stops the remaining data.
-                        if ((status & 2) > 0) // paused (2)
+                        // A job in error or being deleted in the spooler status stops the
+                        // remaining data.
+                        if ((status & (int)Win32Wrapper.JOB_STATUS.ERROR) > 0)
                         {
                             _IsPrintCancel = true;
                         }
-                        if ((status & 4) > 0) // deleting(4) 
+                        if ((status & (int)Win32Wrapper.JOB_STATUS.DELETING) > 0)
                         {
                             _IsPrintCancel = true;
                         }
