@@ -33,8 +33,8 @@ namespace Fit.Windows.Client.Print
         {
             this.PrinterUnit = unit;
             // 1/10 mm 単位に変換
-            double widthInch;
-            double heightInch;
+            double widthTenthsMm;
+            double heightTenthsMm;
 
             switch (unit)
             {
@@ -44,31 +44,27 @@ namespace Fit.Windows.Client.Print
                 case PrinterUnit.Display:
                     // 幅高さ設定を３位までに切り上げし、
                     // その後小数点計算になり出る誤差を小数点切り上げの２桁までに調整。
-                    double widthInchWk = (width / 2.54);
-                    double heightInchWk = (height / 2.54);
-                    double widthInjchWk2 = Math.Ceiling(widthInchWk);
-                    double heightInchWk2 = Math.Ceiling(heightInchWk);
-                    widthInch = PrinterUnitConvert.Convert(widthInjchWk2, unit, PrinterUnit.TenthsOfAMillimeter);
-                    heightInch = PrinterUnitConvert.Convert(heightInchWk2, unit, PrinterUnit.TenthsOfAMillimeter);
+                    widthTenthsMm = PrinterUnitConvert.Convert(Math.Ceiling(width / 2.54), unit, PrinterUnit.TenthsOfAMillimeter);
+                    heightTenthsMm = PrinterUnitConvert.Convert(Math.Ceiling(height / 2.54), unit, PrinterUnit.TenthsOfAMillimeter);
 
-                    widthInch = Math.Round(widthInch);
-                    heightInch = Math.Round(heightInch);
+                    widthTenthsMm = Math.Round(widthTenthsMm);
+                    heightTenthsMm = Math.Round(heightTenthsMm);
 
                     break;
                 case PrinterUnit.TenthsOfAMillimeter:
-                    widthInch = width;
-                    heightInch = height;
+                    widthTenthsMm = width;
+                    heightTenthsMm = height;
                     break;
                 default:
-                    widthInch = PrinterUnitConvert.Convert(width, unit, PrinterUnit.TenthsOfAMillimeter);
-                    heightInch = PrinterUnitConvert.Convert(height, unit, PrinterUnit.TenthsOfAMillimeter);
+                    widthTenthsMm = PrinterUnitConvert.Convert(width, unit, PrinterUnit.TenthsOfAMillimeter);
+                    heightTenthsMm = PrinterUnitConvert.Convert(height, unit, PrinterUnit.TenthsOfAMillimeter);
                     break;
             }
 
             // Truncation here is exact for the rounded Display case but drops fractions for other
             // units.
-            Width = (int)widthInch;
-            Height = (int)heightInch;
+            Width = (int)widthTenthsMm;
+            Height = (int)heightTenthsMm;
         }
     }
 }
