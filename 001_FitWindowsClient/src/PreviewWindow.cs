@@ -652,7 +652,7 @@ namespace Fit.Windows.Client
         {
             return (null != previewImages.GetPreviewData(pageNumber));
         }
-        private bool HasPreviewData2(int pageNumber)
+        private bool HasRawData(int pageNumber)
         {
             bool result = true;
 
@@ -734,7 +734,7 @@ namespace Fit.Windows.Client
                 // window's title.
                 MessageBox.Show(e.Error.Message, System.Windows.Application.Current.MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            else if (this.HasPreviewData2(this.CurrentPage))
+            else if (this.HasRawData(this.CurrentPage))
             {
                 this.previewImages.CurrentPageNumber = this.CurrentPage;
                 this.viewer.CurrentPageData = this.previewImages.CurrentPageData;

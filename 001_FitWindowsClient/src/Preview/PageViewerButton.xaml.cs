@@ -366,30 +366,30 @@ namespace Fit.Windows.Client.Preview
         {
             // The image is centred in the panel; this offset is half the free space and is clamped
             // to 0 when the image fills the panel.
-            Int32 imgWidht = (Int32)(this.viewWidth - this.imageWidth) / 2;
-            if (imgWidht < 1) imgWidht = 0;
+            Int32 imageLeft = (Int32)(this.viewWidth - this.imageWidth) / 2;
+            if (imageLeft < 1) imageLeft = 0;
 
-            Int32 imgHeight = (Int32)(this.viewHeight - this.imageHeight) / 2;
-            if (imgHeight < 1) imgHeight = 0;
+            Int32 imageTop = (Int32)(this.viewHeight - this.imageHeight) / 2;
+            if (imageTop < 1) imageTop = 0;
 
             // Viewport coordinates are scaled by ratevalue and divided by the viewer zoom. For
             // example, left 600 at rate 0.2 and zoom 2.0 gives 60 pixels plus the offset. A zoom
             // drag adds the raw drag delta to the size.
             this.navigationRectangle = new Rectangle(
-                                                (Int32)(this.viewerLeft * this.ratevalue / viewerRate) + imgWidht,
-                                                (Int32)(this.viewerTop * this.ratevalue / viewerRate) + imgHeight,
+                                                (Int32)(this.viewerLeft * this.ratevalue / viewerRate) + imageLeft,
+                                                (Int32)(this.viewerTop * this.ratevalue / viewerRate) + imageTop,
                                                 ((Int32)(this.viewerWidth * this.ratevalue / viewerRate)) + ((Int32)zoomWidht),
                                                 ((Int32)(this.viewerHeight * this.ratevalue / viewerRate)) + ((Int32)zoomHeight));
 
             // The frame is clipped to the image's right and bottom edges and never made smaller
             // than 6 pixels, so the 5-pixel grip still fits inside it.
-            if (this.navigationRectangle.Width + (this.navigationRectangle.X - imgWidht) >= this.imageWidth)
-                this.navigationRectangle.Width = (Int32)this.imageWidth - (this.navigationRectangle.X - imgWidht);
+            if (this.navigationRectangle.Width + (this.navigationRectangle.X - imageLeft) >= this.imageWidth)
+                this.navigationRectangle.Width = (Int32)this.imageWidth - (this.navigationRectangle.X - imageLeft);
             if (this.navigationRectangle.Width <= 6)
                 this.navigationRectangle.Width = 6;
 
-            if (this.navigationRectangle.Height + (this.navigationRectangle.Y - imgHeight) >= this.imageHeight)
-                this.navigationRectangle.Height = (Int32)this.imageHeight - (this.navigationRectangle.Y - imgHeight);
+            if (this.navigationRectangle.Height + (this.navigationRectangle.Y - imageTop) >= this.imageHeight)
+                this.navigationRectangle.Height = (Int32)this.imageHeight - (this.navigationRectangle.Y - imageTop);
             if (this.navigationRectangle.Height <= 6)
                 this.navigationRectangle.Height = 6;
 
@@ -449,12 +449,12 @@ namespace Fit.Windows.Client.Preview
 
             if (this.drawingImage != null)
             {
-                Int32 imgWidht= (Int32)(this.viewWidth - this.imageWidth) / 2;
-                if (imgWidht < 1) imgWidht = 0;
+                Int32 imageLeft= (Int32)(this.viewWidth - this.imageWidth) / 2;
+                if (imageLeft < 1) imageLeft = 0;
 
-                Int32 imgHeight = (Int32)(this.viewHeight - this.imageHeight) / 2;
-                if (imgHeight < 1) imgHeight = 0;
-                this.ImageRect = new Rectangle(imgWidht, imgHeight, (Int32)this.imageWidth, (Int32)this.imageHeight);
+                Int32 imageTop = (Int32)(this.viewHeight - this.imageHeight) / 2;
+                if (imageTop < 1) imageTop = 0;
+                this.ImageRect = new Rectangle(imageLeft, imageTop, (Int32)this.imageWidth, (Int32)this.imageHeight);
                 e.Graphics.FillRectangle(System.Drawing.Brushes.White, this.ImageRect);
                 e.Graphics.DrawImage(this.drawingImage, this.ImageRect);
 

@@ -66,7 +66,7 @@ namespace Fit.Windows.Client.Print.Dialog
         /// the second read fails. Otherwise returns true, even when the user cancels the driver
         /// window.
         /// </summary>
-        public bool ShowProperties2(IntPtr hwnd, PrinterSettings ps)
+        public bool ShowProperties(IntPtr hwnd, PrinterSettings ps)
         {
             uint nsize;
 
@@ -137,7 +137,7 @@ namespace Fit.Windows.Client.Print.Dialog
             {
                 try
                 {
-                    rs = ShowProperties2(new WindowInteropHelper(Owner).Handle, _PrinterSettings);
+                    rs = ShowProperties(new WindowInteropHelper(Owner).Handle, _PrinterSettings);
                 }
                 finally
                 {

@@ -96,7 +96,7 @@ namespace Fit.Windows.Client.Print.Dialog.WPF
             InitializeComponent();
 
             // 设置图标
-            this.Icon = ((ImageSource)Fit.Windows.Markup.IconConverter.GetImageFromIcon(Fit.Windows.Client.Properties.Resources.print, 16));
+            this.Icon = Fit.Windows.Markup.IconConverter.GetImageFromIcon(Fit.Windows.Client.Properties.Resources.print, 16);
 
             // The system default printer is used unless the other constructor receives a non-empty
             // name.

@@ -30,7 +30,7 @@ namespace Fit.Windows.Client.Print.Dialog.WPF
             InitializeComponent();
 
             // アイコン、表示文字列の設定
-            this.Icon = ((ImageSource)Fit.Windows.Markup.IconConverter.GetImageFromIcon(Fit.Windows.Client.Properties.Resources.print, 16));
+            this.Icon = Fit.Windows.Markup.IconConverter.GetImageFromIcon(Fit.Windows.Client.Properties.Resources.print, 16);
             this.Title = Client.Properties.Resources.Text_PrinterSelect;
             printerLabel.Content = Client.Properties.Resources.Text_Printer;
             okBtn.Content = Client.Properties.Resources.Text_OK;
