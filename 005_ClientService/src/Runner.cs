@@ -34,7 +34,7 @@ namespace ClientService
             }
 
             LogUtil.VersionInfoLog(defaultLogger);
-            LogUtil.FramerowkInfoLog(defaultLogger);
+            LogUtil.FrameworkInfoLog(defaultLogger);
 
             var baseport = settings.GetProperty<int>(Constants.C_PROPERTY_PORT_NO).ToString();
             var sslport = settings.GetProperty<int>(Constants.C_PROPERTY_SSL_PORT_NO).ToString();

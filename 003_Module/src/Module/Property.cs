@@ -105,7 +105,7 @@ namespace Module
         //ログレベルの指定
         public static readonly Property<String> C_PROPERTY_LOG_LEVEL = new Property<String>(C_DEBUG_SECTION, "LogLevel", "NONE");
         /// <summary>
-        /// Outside LogSaveDayRange, CheckValue falls back to the default 7. setLoSaveDay maps an
+        /// Outside LogSaveDayRange, CheckValue falls back to the default 7. setLogSaveDay maps an
         /// out-of-range value to 0, but only if a value gets past CheckValue.
         /// </summary>
         public static readonly Property<int> C_PROPERTY_LOG_SAVE_DAY = new Property<int>(C_DEBUG_SECTION, "LogSaveDay", 7);

@@ -62,7 +62,7 @@ namespace Printer
                 Fit.Windows.Client.Util.ExceptionLog.detailLog(logger, e);
                 // On any failure the whole list is dropped, not just the failing printer, and
                 // res.printer stays unset.
-                res.status = StatusCode.GerPrinters_Error;
+                res.status = StatusCode.GetPrinters_Error;
             }
             return res;
         }
@@ -73,10 +73,9 @@ namespace Printer
         /// </summary>
         private static string GetParamValue(string printer, Encoding enc, bool getDriverName, bool getPrinterResol, bool getTrayInfo, ILogger logger)
         {
-            string ret = (string)printer.Clone();
             // Encoded so that commas and quotes in a printer name cannot break the comma-separated
             // value or the surrounding quoted string.
-            ret = HttpUtility.UrlEncode(ret, enc);
+            string ret = HttpUtility.UrlEncode(printer, enc);
 
             if (getDriverName == false && getPrinterResol == false && getTrayInfo == false)
             {

@@ -67,13 +67,8 @@ namespace Router.Controller
                 int separatorIndex = param.IndexOf('=');
                 string key = separatorIndex < 0 ? param : param.Substring(0, separatorIndex);
                 string rawValue = separatorIndex < 0 ? string.Empty : param.Substring(separatorIndex + 1);
-                bool isBool;
-                Boolean.TryParse(rawValue, out isBool);
-                bool value = false;
-                if(isBool)
-                {
-                    value = Convert.ToBoolean(rawValue);
-                }
+                bool value;
+                Boolean.TryParse(rawValue, out value);
                 queryParams[key] = value;
             }
             return queryParams;

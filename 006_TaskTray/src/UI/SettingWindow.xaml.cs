@@ -46,7 +46,7 @@ namespace TaskTray.UI
             this.SettingValue = "";
 
             // アイコン設定
-            this.Icon = (System.Windows.Media.ImageSource)IconConverter.GetImageFromIcon(Fit.Icons.Resources.configure, 16);
+            this.Icon = IconConverter.GetImageFromIcon(Fit.Icons.Resources.configure, 16);
 
             // バージョン情報表示
             Assembly assembly = Assembly.GetEntryAssembly();
@@ -218,10 +218,10 @@ namespace TaskTray.UI
             // Cache mode values other than 1 or 2 show as memory.
             switch (settings.GetProperty<int>(Module.Constants.C_PROPERTY_CACHE_MODE))
             {
-                case 1:
+                case (int)Module.Data.CacheMode.MemoryCache:
                     cacheMode = CacheModeMemory;
                     break;
-                case 2:
+                case (int)Module.Data.CacheMode.FileCache:
                     cacheMode = CacheModeFile;
                     break;
                 default:
@@ -270,7 +270,7 @@ namespace TaskTray.UI
             bool changeRestartValue = false;
             bool changeValue = false;
 
-            int esultNo;
+            int resultNo;
 
             // The request text is built by hand as a JSON-like object of string pairs in a fixed
             // key order; values are not escaped, so a quote in the log folder text ends up in the
@@ -313,21 +313,21 @@ namespace TaskTray.UI
             if (DefaultEmfTrayMode.SelectedItem == DefaultEmfTrayMode3)
             {
                 resultT = "2";
-                esultNo = 2;
+                resultNo = 2;
             }
             else if (DefaultEmfTrayMode.SelectedItem == DefaultEmfTrayMode2)
             {
                 resultT = "1";
-                esultNo = 1;
+                resultNo = 1;
             }
             else
             {
                 resultT = "0";
-                esultNo = 0;
+                resultNo = 0;
             }
             temp = this.GetTempValue(temp, key, resultT);
             temp += ",";
-            if (esultNo != this.Settings.GetProperty<int>(Module.Constants.C_PROPERTY_DEFAULT_EMF_TRAY_MODE))
+            if (resultNo != this.Settings.GetProperty<int>(Module.Constants.C_PROPERTY_DEFAULT_EMF_TRAY_MODE))
             {
                 changeValue = true;
             }
@@ -338,16 +338,16 @@ namespace TaskTray.UI
             if (CacheMode.SelectedItem == CacheModeFile)
             {
                 resultT = "2";
-                esultNo = 2;
+                resultNo = (int)Module.Data.CacheMode.FileCache;
             }
             else
             {
                 resultT = "1";
-                esultNo = 1;
+                resultNo = (int)Module.Data.CacheMode.MemoryCache;
             }
             temp = this.GetTempValue(temp, key, resultT);
             temp += ",";
-            if (esultNo != this.Settings.GetProperty<int>(Module.Constants.C_PROPERTY_CACHE_MODE))
+            if (resultNo != this.Settings.GetProperty<int>(Module.Constants.C_PROPERTY_CACHE_MODE))
             {
                 changeValue = true;
             }
@@ -614,7 +614,7 @@ namespace TaskTray.UI
             // first failing control in the order checked.
             Control errControl = null;
             StringBuilder errMessage = new StringBuilder();
-            string visiblilityFlag = "";
+            string rangeErrorMessage = "";
 
             // ログフォルダが指定された場合
             if (!string.IsNullOrEmpty(this.LogFolder.Text))
@@ -648,9 +648,9 @@ namespace TaskTray.UI
             {
                 // The range shown to the user comes from the control's MinValue and MaxValue,
                 // while the check uses the Constants range, so the two must stay consistent.
-                visiblilityFlag = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
+                rangeErrorMessage = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
                                                  this.PortNumber.MinValue, this.PortNumber.MaxValue);
-                errMessage.Append(visiblilityFlag);
+                errMessage.Append(rangeErrorMessage);
                 if (errControl == null)
                 {
                     errControl = this.PortNumber;
@@ -659,9 +659,9 @@ namespace TaskTray.UI
             // 指定できるSSLポート番号の範囲外
             if (!Module.Constants.SSLPortNumberRange.Validation((int)this.SSLPortNumber.Value))
             {
-                visiblilityFlag = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
+                rangeErrorMessage = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
                                                  this.SSLPortNumber.MinValue, this.SSLPortNumber.MaxValue);
-                errMessage.Append(visiblilityFlag);
+                errMessage.Append(rangeErrorMessage);
                 if (errControl == null)
                 {
                     errControl = this.SSLPortNumber;
@@ -670,9 +670,9 @@ namespace TaskTray.UI
             // 指定できるキャッシュ時間の範囲外
             if (!Module.Constants.CacheTimeRange.Validation((int)this.CacheTime.Value))
             {
-                visiblilityFlag = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
+                rangeErrorMessage = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
                                                  this.CacheTime.MinValue, this.CacheTime.MaxValue);
-                errMessage.Append(visiblilityFlag);
+                errMessage.Append(rangeErrorMessage);
                 if (errControl == null)
                 {
                     errControl = this.CacheTime;
@@ -682,9 +682,9 @@ namespace TaskTray.UI
             // 指定できる変換解像度の範囲外
             if (!Module.Constants.ResolutionRange.Validation((int)this.Resolution.Value))
             {
-                visiblilityFlag = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
+                rangeErrorMessage = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
                                                  this.Resolution.MinValue, this.Resolution.MaxValue);
-                errMessage.Append(visiblilityFlag);
+                errMessage.Append(rangeErrorMessage);
                 if (errControl == null)
                 {
                     errControl = this.Resolution;
@@ -694,9 +694,9 @@ namespace TaskTray.UI
             // 指定できるログ保存期間の範囲外
             if (!Module.Constants.LogSaveDayRange.Validation((int)this.LogSaveDays.Value))
             {
-                visiblilityFlag = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
+                rangeErrorMessage = string.Format(Properties.Resources.Message_RangeError + "{0} {1}~{2}", Environment.NewLine,
                                                  this.LogSaveDays.MinValue, this.LogSaveDays.MaxValue);
-                errMessage.Append(visiblilityFlag);
+                errMessage.Append(rangeErrorMessage);
                 if (errControl == null)
                 {
                     errControl = this.LogSaveDays;

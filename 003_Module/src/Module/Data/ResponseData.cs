@@ -140,7 +140,7 @@ namespace Module.Data
     /// <summary>
     /// プリンター取得エラー
     /// </summary>
-    GerPrinters_Error = -301,
+    GetPrinters_Error = -301,
 
     /// <summary>
     /// 設定更新エラー

@@ -147,7 +147,7 @@ namespace Module.Logging
     /// <summary>
     /// .NET Framework情報
     /// </summary>
-    public static void FramerowkInfoLog(ILogger logger)
+    public static void FrameworkInfoLog(ILogger logger)
     {
       string lKeyString = string.Empty;
       RegistryKey lNetKey = null;
@@ -412,11 +412,11 @@ namespace Module.Logging
         {
           var cultureInfo = System.Globalization.CultureInfo.GetCultureInfo(langid);
 
-          RegistryKey pSybKeyWWF = rNetKey.OpenSubKey(lStrName);
+          RegistryKey langPackKey = rNetKey.OpenSubKey(lStrName);
           // A language pack is listed only when its install value reads exactly "1"; names are
           // joined with ", " in the order of the subkeys.
-          if (pSybKeyWWF != null && pSybKeyWWF.GetValue(lInstall) != null &&
-            string.Equals(pSybKeyWWF.GetValue(lInstall).ToString(), "1"))
+          if (langPackKey != null && langPackKey.GetValue(lInstall) != null &&
+            string.Equals(langPackKey.GetValue(lInstall).ToString(), "1"))
           {
             if (string.IsNullOrEmpty(lRetStr))
             {

@@ -121,13 +121,13 @@ namespace Module.Rendering
 
                 // The key is ManageNum only. A new CreatePreviewImageData under the same number
                 // replaces this data.
-                object isparser = Cache[ManageNum];
+                object cachedData = Cache[ManageNum];
 
-                if (isparser == null) { throw new InvalidPrintDataException("no cache data"); }
+                if (cachedData == null) { throw new InvalidPrintDataException("no cache data"); }
 
                 // Each request builds a new parser over the cached bytes, and nothing is kept
                 // between page requests.
-                parser = new PrintDataParser((byte[])isparser, Logger);
+                parser = new PrintDataParser((byte[])cachedData, Logger);
 
                 datas = parser.DoParse(pageNum);
 

@@ -203,9 +203,9 @@ namespace Module.Setting
                 LogFolder = logFolder;
             }
         }
-        private void setLoSaveDay(int logSaveDay)
+        private void setLogSaveDay(int logSaveDay)
         {
-            if (logSaveDay < 0 || logSaveDay > 100)
+            if (!Constants.LogSaveDayRange.Validation(logSaveDay))
             {
                 LogSaveDay = 0;
             }
@@ -288,7 +288,7 @@ namespace Module.Setting
                 }
                 else if (Constants.C_PROPERTY_LOG_SAVE_DAY.Equals(property))
                 {
-                    setLoSaveDay((int)value);
+                    setLogSaveDay((int)value);
                 }
 
                 // コレクション
