@@ -43,7 +43,7 @@ namespace Router.Controller
 
             // 印刷処理
             global::Print.Print print = null;
-            if (2 == cacheMode)
+            if ((int)CacheMode.FileCache == cacheMode)
             {
                 // キャッシュモードがファイルの場合はファイル名で渡す
                 print = new global::Print.Print(param.datapath, settings, logger);
@@ -104,7 +104,7 @@ namespace Router.Controller
                 response.status = StatusCode.E_PRINT_PAGES;
             }
 
-            if (2 == cacheMode)
+            if ((int)CacheMode.FileCache == cacheMode)
             {
                 // キャッシュファイル削除
                 DeleteCacheFile(param.datapath, logger);

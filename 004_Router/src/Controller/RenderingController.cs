@@ -38,7 +38,7 @@ namespace Router.Controller
             var p = await RequestParser.Parse(request, logger, cacheMode);
 
             Rendering rendering = null;
-            if (2 == cacheMode)
+            if ((int)CacheMode.FileCache == cacheMode)
             {
                 rendering = new FileRendering(settings, logger, p.managenum);
             }
@@ -74,7 +74,7 @@ namespace Router.Controller
             var p = await RequestParser.Parse(request, logger, cacheMode);
 
             Rendering rendering = null;
-            if (2 == cacheMode)
+            if ((int)CacheMode.FileCache == cacheMode)
             {
                 rendering = new FileRendering(settings, logger, p.managenum);
             }
@@ -111,7 +111,7 @@ namespace Router.Controller
             var p = await RequestParser.Parse(request, logger, cacheMode);
 
             Rendering rendering = null;
-            if (2 == cacheMode)
+            if ((int)CacheMode.FileCache == cacheMode)
             {
                 rendering = new FileRendering(settings, logger, p.managenum);
             }
@@ -147,7 +147,7 @@ namespace Router.Controller
             var p = await RequestParser.Parse(request, logger, cacheMode);
 
             Rendering rendering = null;
-            if (2 == cacheMode)
+            if ((int)CacheMode.FileCache == cacheMode)
             {
                 rendering = new FileRendering(settings, logger, p.managenum);
             }

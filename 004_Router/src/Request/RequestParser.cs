@@ -24,7 +24,7 @@ namespace Router.Request
         /// <returns>リクエストデータ</returns>
         public async Task<RequestParameter> Parse(HttpRequestMessage request, ILogger logger)
         {
-            return await Parse(request, logger, 1);
+            return await Parse(request, logger, (int)Module.Data.CacheMode.MemoryCache);
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Router.Request
                 using (Stream stream = await request.Content.ReadAsStreamAsync())
                 {
                     //メモリ上へキャッシュ
-                    if (cacheMode == 1)
+                    if (cacheMode == (int)Module.Data.CacheMode.MemoryCache)
                     {
                         MultipartFormDataParser parser = new MultipartFormDataParser(stream);
                         param.data = GetFileDataFromParser(parser, "data");

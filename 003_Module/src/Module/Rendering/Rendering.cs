@@ -452,7 +452,7 @@ namespace Module.Rendering
             {
                 // Cache mode 2 is file caching, and the cached value is then a temp-file path that
                 // has to be deleted as well.
-                if (Settings.GetProperty<int>(Constants.C_PROPERTY_CACHE_MODE) == 2)
+                if (Settings.GetProperty<int>(Constants.C_PROPERTY_CACHE_MODE) == (int)CacheMode.FileCache)
                 {
                     // ファイルの削除
                     DeleteCacheFile(Cache[managenum].ToString());
@@ -483,7 +483,7 @@ namespace Module.Rendering
                 // メモリキャッシュのtrim処理
                 Cache.Trim(100);
 
-                if (Settings.GetProperty<int>(Constants.C_PROPERTY_CACHE_MODE) == 2)
+                if (Settings.GetProperty<int>(Constants.C_PROPERTY_CACHE_MODE) == (int)CacheMode.FileCache)
                 {
                     // ファイルキャッシュの削除
                     DeleteAllCacheFile();
@@ -522,7 +522,7 @@ namespace Module.Rendering
                         (cacheDatas as IPrintData[])[0].Dispose();
                     }
 
-                    if (Settings.GetProperty<int>(Constants.C_PROPERTY_CACHE_MODE) == 2)
+                    if (Settings.GetProperty<int>(Constants.C_PROPERTY_CACHE_MODE) == (int)CacheMode.FileCache)
                     {
                         // ファイルの削除
                         DeleteCacheFile(cacheDatas.ToString());
@@ -666,13 +666,13 @@ namespace Module.Rendering
 
             switch (mode)
             {
-                case 5: return InterpolationMode.NearestNeighbor;
-                case 4: return InterpolationMode.Bilinear;
-                case 3: return InterpolationMode.Bicubic;
-                case 2: return InterpolationMode.HighQualityBilinear;
+                case (int)Module.Data.InterpolationMode.NearestNeighbor: return InterpolationMode.NearestNeighbor;
+                case (int)Module.Data.InterpolationMode.Bilinear: return InterpolationMode.Bilinear;
+                case (int)Module.Data.InterpolationMode.Bicubic: return InterpolationMode.Bicubic;
+                case (int)Module.Data.InterpolationMode.HighQualityBilinear: return InterpolationMode.HighQualityBilinear;
                 // Any value other than 2 to 5 falls back to HighQualityBicubic.
                 default:
-                case 1: return InterpolationMode.HighQualityBicubic;
+                case (int)Module.Data.InterpolationMode.HighQualityBicubic: return InterpolationMode.HighQualityBicubic;
             }
         }
 
@@ -682,10 +682,10 @@ namespace Module.Rendering
 
             switch (mode)
             {
-                case 2: return SmoothingMode.None;
+                case (int)Module.Data.SmoothingMode.None: return SmoothingMode.None;
                 // Any value other than 2 falls back to AntiAlias.
                 default:
-                case 1: return SmoothingMode.AntiAlias;
+                case (int)Module.Data.SmoothingMode.AntiAlias: return SmoothingMode.AntiAlias;
             }
         }
     }
