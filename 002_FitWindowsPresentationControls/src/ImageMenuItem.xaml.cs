@@ -20,7 +20,7 @@ namespace Fit.Windows.Presentation.Controls {
 				imageSource = value;
 				// The grey copy must exist before RefreshSource, which shows it while the item is
 				// disabled.
-				enabledSource = GetEnabledSource();
+				enabledSource = imageSource is BitmapSource ? GetEnabledSource() : imageSource;
 				RefreshSource();
 			}
 		}
@@ -61,8 +61,8 @@ namespace Fit.Windows.Presentation.Controls {
 			if(Source == null) {
 				return null;
 			}
-			// Source must be a BitmapSource, or this cast throws. Gray32Float has no alpha
-			// channel, so the grey copy loses transparency.
+			// Source must be a BitmapSource here; the setter uses any other ImageSource as it is.
+			// Gray32Float has no alpha channel, so the grey copy loses transparency.
 			return new FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Gray32Float, null, 0);
 		}
 
