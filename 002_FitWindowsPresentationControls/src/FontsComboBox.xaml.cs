@@ -90,13 +90,13 @@ namespace Fit.Windows.Presentation.Controls
             InitializeComponent();
 
             GlyphTypeface glyph;
-            Typeface blah;
+            Typeface typeface;
             // Keeps only fonts whose normal face loads and is not a symbol font; the key is
             // Source, so a duplicate Source would throw.
             foreach (FontFamily font in Fonts.SystemFontFamilies)
             {
-                blah = new Typeface(font, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal);
-                if (blah.TryGetGlyphTypeface(out glyph) && !glyph.Symbol)
+                typeface = new Typeface(font, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal);
+                if (typeface.TryGetGlyphTypeface(out glyph) && !glyph.Symbol)
                     fonts.Add(font.Source, font);
             }
 

@@ -30,8 +30,8 @@ namespace Fit.Windows.Presentation.Controls
             var dayOfWeek = dateTime.DayOfWeek;
             string holidayString = string.Empty;
 
-            int num1;
-            int num2;
+            int vernalEquinoxDay;
+            int autumnalEquinoxDay;
 
             switch (month)
             {
@@ -99,14 +99,14 @@ namespace Fit.Windows.Presentation.Controls
                     // This is an approximate equinox day based on 1980 with a leap-year
                     // correction. For 2020: 20.8431 + 0.242194 × 40 = 30.53, truncated to 30,
                     // minus 10 gives 20 March.
-                    num1 = (int)(Math.Truncate(20.8431 + 0.242194 * (year - 1980)) - Math.Truncate((year - 1980) / 4d));
-                    if (num1.Equals(day))
+                    vernalEquinoxDay = (int)(Math.Truncate(20.8431 + 0.242194 * (year - 1980)) - Math.Truncate((year - 1980) / 4d));
+                    if (vernalEquinoxDay.Equals(day))
                     {
                         holidayString = "春分の日";
                     }
                     else
                     {
-                        if ((num1 + 1).Equals(day))
+                        if ((vernalEquinoxDay + 1).Equals(day))
                         {
                             if (dayOfWeek.Equals(DayOfWeek.Monday))
                             {
@@ -213,12 +213,12 @@ namespace Fit.Windows.Presentation.Controls
                     break;
 
                 case 9:
-                    num2 = (int)(Math.Truncate(23.2488 + 0.242194 * (year - 1980)) - Math.Truncate((year - 1980) / 4d));
-                    if (num2.Equals(day))
+                    autumnalEquinoxDay = (int)(Math.Truncate(23.2488 + 0.242194 * (year - 1980)) - Math.Truncate((year - 1980) / 4d));
+                    if (autumnalEquinoxDay.Equals(day))
                     {
                         holidayString = "秋分の日";
                     }
-                    else if ((num2 + 1).Equals(day))
+                    else if ((autumnalEquinoxDay + 1).Equals(day))
                     {
                         if (dayOfWeek.Equals(DayOfWeek.Monday))
                         {

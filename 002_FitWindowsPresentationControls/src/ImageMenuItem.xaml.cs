@@ -20,7 +20,7 @@ namespace Fit.Windows.Presentation.Controls {
 				imageSource = value;
 				// The grey copy must exist before RefreshSource, which shows it while the item is
 				// disabled.
-				enabledSource = imageSource is BitmapSource ? GetEnabledSource() : imageSource;
+				disabledSource = imageSource is BitmapSource ? GetDisabledSource() : imageSource;
 				RefreshSource();
 			}
 		}
@@ -57,7 +57,7 @@ namespace Fit.Windows.Presentation.Controls {
 			RefreshSource();
 		}
 
-		ImageSource GetEnabledSource() {
+		ImageSource GetDisabledSource() {
 			if(Source == null) {
 				return null;
 			}
@@ -66,7 +66,7 @@ namespace Fit.Windows.Presentation.Controls {
 			return new FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Gray32Float, null, 0);
 		}
 
-		ImageSource enabledSource;
+		ImageSource disabledSource;
 
 		private void RefreshSource() {
 			if(Source != null) {
@@ -78,7 +78,7 @@ namespace Fit.Windows.Presentation.Controls {
 					image.OpacityMask = null;
 					image.Opacity = 1;
 				} else {
-					image.Source = enabledSource;
+					image.Source = disabledSource;
 					// Using the original image as the opacity mask restores its transparent areas
 					// on the grey copy.
 					image.OpacityMask = new ImageBrush(Source);

@@ -78,7 +78,7 @@ namespace Fit.Windows.Presentation.Controls
             ImageTextContent itc = (ImageTextContent)d;
             // The greyscale copy is built once per Source, before RefreshSource, because the
             // disabled branch of RefreshSource reads it.
-            itc.enabledSource = itc.Source is BitmapSource ? (System.Windows.Media.ImageSource)itc.GetEnabledSource() : itc.Source;
+            itc.disabledSource = itc.Source is BitmapSource ? itc.GetDisabledSource() : itc.Source;
             itc.RefreshSource();
             itc.SetContainer();
         }
@@ -132,7 +132,7 @@ namespace Fit.Windows.Presentation.Controls
             }
             else
             {
-                image.Source = enabledSource;
+                image.Source = disabledSource;
                 image.OpacityMask = new ImageBrush(Source);
                 image.Opacity = 0.5;
                 textblock.Opacity = 0.5;
@@ -141,14 +141,14 @@ namespace Fit.Windows.Presentation.Controls
             // bounds, so the text moves aside for a rotated image.
             image.LayoutTransform = new System.Windows.Media.RotateTransform(ImageAngle);
         }
-        private System.Windows.Media.Imaging.FormatConvertedBitmap GetEnabledSource()
+        private System.Windows.Media.Imaging.FormatConvertedBitmap GetDisabledSource()
         {
             if (Source is null)
                 return null;
             // Source must be a BitmapSource here; the caller uses any other ImageSource as it is.
             return new System.Windows.Media.Imaging.FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Gray32Float, null, 0);
         }
-        private System.Windows.Media.ImageSource enabledSource = null;
+        private System.Windows.Media.ImageSource disabledSource = null;
         /// <summary>
         /// Each call clears the 2x2 grid and adds the children again. Side positions span both
         /// rows, and top and bottom positions span both columns.

@@ -86,8 +86,8 @@ namespace Fit.Windows.Presentation.Controls
                 imageSource = value;
                 SetContainer();
                 // The grey copy is built once per source change, not on every enable toggle.
-                // GetEnabledImage needs a BitmapSource; any other ImageSource is used as it is.
-                enabledimageSource = imageSource is BitmapSource ? (ImageSource)GetEnabledImage() : imageSource;
+                // GetDisabledImage needs a BitmapSource; any other ImageSource is used as it is.
+                disabledImageSource = imageSource is BitmapSource ? GetDisabledImage() : imageSource;
                 SetImage();
             }
         }
@@ -114,7 +114,7 @@ namespace Fit.Windows.Presentation.Controls
         private ImagePositions imagePosition = ImagePositions.Left;//图标位置
 
         readonly TextBlock buttonText = new TextBlock();//按钮文本框
-        private ImageSource enabledimageSource;
+        private ImageSource disabledImageSource;
 
         /// <summary>
         /// 图标
@@ -194,7 +194,7 @@ namespace Fit.Windows.Presentation.Controls
             {
                 // Gray32Float has no alpha channel. Masking the grey bitmap with the original
                 // keeps transparent pixels transparent, and opacity 0.5 dims the result.
-                iconImage.Source = enabledimageSource;
+                iconImage.Source = disabledImageSource;
                 var brush = new ImageBrush(imageSource);
                 iconImage.OpacityMask = brush;
                 iconImage.Opacity = 0.5;
@@ -208,7 +208,7 @@ namespace Fit.Windows.Presentation.Controls
         /// Returns a grey copy of imageSource. The caller must ensure imageSource is a non-null
         /// BitmapSource.
         /// </summary>
-        private FormatConvertedBitmap GetEnabledImage()
+        private FormatConvertedBitmap GetDisabledImage()
         {
             var formatConvertedBitmap = new FormatConvertedBitmap();
             formatConvertedBitmap.BeginInit();

@@ -182,11 +182,11 @@ namespace Fit.Windows.Presentation.Controls.Docking
                     }
                     else if (reader.LocalName.Equals("Dock"))
                     {
-                        dockLayoutList[contentID].Dock = GetDockToString(reader.ReadString());
+                        dockLayoutList[contentID].Dock = GetDockFromString(reader.ReadString());
                     }
                     else if (reader.LocalName.Equals("DockType"))
                     {
-                        dockLayoutList[contentID].DockingType = GetDockTypeToString(reader.ReadString());
+                        dockLayoutList[contentID].DockingType = GetDockTypeFromString(reader.ReadString());
                     }
                     else if (reader.LocalName.Equals("Location"))
                     {
@@ -198,15 +198,15 @@ namespace Fit.Windows.Presentation.Controls.Docking
                     }
                     else if (reader.LocalName.Equals("Panel_ID"))
                     {
-                        dockLayoutList[contentID].Sequence = GetIntToString(reader.ReadString());
+                        dockLayoutList[contentID].Sequence = GetIntFromString(reader.ReadString());
                     }
                     else if (reader.LocalName.Equals("Tab_ID"))
                     {
-                        dockLayoutList[contentID].TabIndex = GetIntToString(reader.ReadString());
+                        dockLayoutList[contentID].TabIndex = GetIntFromString(reader.ReadString());
                     }
                     else if (reader.LocalName.Equals("TabGroup_ID"))
                     {
-                        dockLayoutList[contentID].TabGroupIndex = GetIntToString(reader.ReadString());
+                        dockLayoutList[contentID].TabGroupIndex = GetIntFromString(reader.ReadString());
                     }
                     else if (reader.LocalName.Equals("DockLevel"))
                     {
@@ -218,7 +218,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                             {
                                 if (reader.LocalName.Equals("Dock"))
                                 {
-                                    dockLayoutList[contentID].DockPath.Add(GetDockToString(reader.ReadString()));
+                                    dockLayoutList[contentID].DockPath.Add(GetDockFromString(reader.ReadString()));
                                 }
                             }
                             else if (reader.NodeType.Equals(XmlNodeType.EndElement))
@@ -257,7 +257,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 {
                     if (reader.LocalName.Equals("ID"))
                     {
-                        panelID = GetIntToString(reader.ReadString());
+                        panelID = GetIntFromString(reader.ReadString());
                         // ID must come before Dock_ID and Size in each Panel. The index on the
                         // manager uses the value just read, so duplicate IDs in the file write
                         // over each other.
@@ -265,7 +265,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                     }
                     else if (reader.LocalName.Equals("Dock_ID"))
                     {
-                        this.dockIndexManager[panelID].Order = GetIntToString(reader.ReadString());
+                        this.dockIndexManager[panelID].Order = GetIntFromString(reader.ReadString());
                     }
                     else if (reader.LocalName.Equals("Size"))
                     {
@@ -296,11 +296,11 @@ namespace Fit.Windows.Presentation.Controls.Docking
                     }
                     else if (reader.LocalName.Equals("Panel_ID"))
                     {
-                        this.activateTabIndexList[tabCount].Sequence = GetIntToString(reader.ReadString());
+                        this.activateTabIndexList[tabCount].Sequence = GetIntFromString(reader.ReadString());
                     }
                     else if (reader.LocalName.Equals("ActiveIndex"))
                     {
-                        this.activateTabIndexList[tabCount].TabIndex = GetIntToString(reader.ReadString());
+                        this.activateTabIndexList[tabCount].TabIndex = GetIntFromString(reader.ReadString());
                     }
                     else if (reader.LocalName.Equals("DockLevel"))
                     {
@@ -310,7 +310,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                             {
                                 if (reader.LocalName.Equals("Dock"))
                                 {
-                                    this.activateTabIndexList[tabCount].DockPath.Add(GetDockToString(reader.ReadString()));
+                                    this.activateTabIndexList[tabCount].DockPath.Add(GetDockFromString(reader.ReadString()));
                                 }
                             }
                             else if (reader.NodeType.Equals(XmlNodeType.EndElement))
@@ -383,7 +383,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
         /// </summary>
         /// <param name="intString">int형식의 문자열</param>
         /// <returns>int 값</returns>
-        private static int GetIntToString(string intString)
+        private static int GetIntFromString(string intString)
         {
             int val;
 
@@ -452,7 +452,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
         /// </summary>
         /// <param name="docktypeString">도킹타입 문자열</param>
         /// <returns>도킹타입</returns>
-        private static DockingType GetDockTypeToString(string docktypeString)
+        private static DockingType GetDockTypeFromString(string docktypeString)
         {
             // Compares against the enum names exactly, case-sensitive. Unknown text gives UnKnown.
             DockingType docktype = DockingType.UnKnown;
@@ -482,7 +482,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
         /// </summary>
         /// <param name="dockString">도킹 위치</param>
         /// <returns>도킹 위치</returns>
-        private static Dock GetDockToString(string dockString)
+        private static Dock GetDockFromString(string dockString)
         {
             // Any text that is not Right, Top or Bottom, including an empty string, becomes Left.
             Dock dockType = Dock.Left;
