@@ -189,7 +189,7 @@ namespace Fit.Windows.Presentation.Controls
                 // this offset must change with it.
                 case DateFormatTypes.JapaneseCalenderEraFormat:
                     // 元号漢字表記/4桁表示/00/00
-                    dateTimeFormatInfo.Calendar = (Calendar)new JapaneseCalendar();
+                    dateTimeFormatInfo.Calendar = new JapaneseCalendar();
                     dateTimeFormat = "gg yy年MM月dd日";
                     DateMask = "?? 99年99月99日" + timemask;
                     yearformat = "gg yy年";
@@ -210,7 +210,7 @@ namespace Fit.Windows.Presentation.Controls
                     break;
                 case DateFormatTypes.JapaneseCalenderEraShortFormat:
                     // 国暦漢字表記/2桁表示/00/00
-                    dateTimeFormatInfo.Calendar = (Calendar)new JapaneseCalendar();
+                    dateTimeFormatInfo.Calendar = new JapaneseCalendar();
                     dateTimeFormat = "gg yy/MM/dd";
                     DateMask = "?? 99/99/99" + timemask;
                     yearformat = "gg yy/";
@@ -230,7 +230,7 @@ namespace Fit.Windows.Presentation.Controls
                     break;
                 case DateFormatTypes.JapaneseCalenderEraEnglishNameFormat:
                     // 元号英字表記/4桁表示/00/00
-                    dateTimeFormatInfo.Calendar = (Calendar)new JapaneseCalendar();
+                    dateTimeFormatInfo.Calendar = new JapaneseCalendar();
                     // The leading '.' follows the single era letter that GetEnglishEraName
                     // prepends. The era itself is not produced by this format string.
                     dateTimeFormat = ".yy年MM月dd日";
@@ -249,7 +249,7 @@ namespace Fit.Windows.Presentation.Controls
                     break;
                 case DateFormatTypes.JapaneseCalenderEraEnglishNameShortFormat:
                     // 元号英字表記/2桁表示/00/00
-                    dateTimeFormatInfo.Calendar = (Calendar)new JapaneseCalendar();
+                    dateTimeFormatInfo.Calendar = new JapaneseCalendar();
                     dateTimeFormat = ".yy/MM/dd";
                     DateMask = ">?.99/99/99" + timemask;
                     yearformat = "gg yy";
@@ -267,7 +267,7 @@ namespace Fit.Windows.Presentation.Controls
                     break;
                 case DateFormatTypes.MMddyyyy:
                     // 西暦/4桁表示/00/00
-                    dateTimeFormatInfo.Calendar = (Calendar)new GregorianCalendar();
+                    dateTimeFormatInfo.Calendar = new GregorianCalendar();
                     dateTimeFormat = "MM/dd/yyyy";
                     DateMask = "99/99/9999"  +timemask;
                     yearformat = "yyyy";
@@ -282,7 +282,7 @@ namespace Fit.Windows.Presentation.Controls
                 // and the time offset is 12.
                 case DateFormatTypes.USEnglish:
                     // 西暦/4桁表示/英語表記/00 00,0000
-                    dateTimeFormatInfo.Calendar = (Calendar)new GregorianCalendar(GregorianCalendarTypes.USEnglish);
+                    dateTimeFormatInfo.Calendar = new GregorianCalendar(GregorianCalendarTypes.USEnglish);
                     dateTimeFormat = "MMM dd,yyyy";
                     DateMask = ">?<?? 99,9999" + timemask;
                     yearformat = "yyyy";
@@ -325,7 +325,7 @@ namespace Fit.Windows.Presentation.Controls
                     }
                     else
                     {
-                        dateTimeFormatInfo.Calendar = (Calendar)new GregorianCalendar();
+                        dateTimeFormatInfo.Calendar = new GregorianCalendar();
                         dateTimeFormat = "yyyy/MM/dd";
                         DateMask = "9999/99/99" + timemask;
                         yearformat = "yyyy";
@@ -374,12 +374,12 @@ namespace Fit.Windows.Presentation.Controls
                 {
                     // The era letter is concatenated ahead of the formatted text because
                     // dateTimeFormat begins with '.' rather than an era specifier.
-                    result = GetEnglishEraName(datetime.Value) + datetime.Value.ToString(dateTimeFormat + timeformat, dateTimeFormatInfo as IFormatProvider);
+                    result = GetEnglishEraName(datetime.Value) + datetime.Value.ToString(dateTimeFormat + timeformat, dateTimeFormatInfo);
                 }
             }
             else if (datetime != null)
             {
-                result = datetime.Value.ToString(dateTimeFormat + timeformat, dateTimeFormatInfo as IFormatProvider);
+                result = datetime.Value.ToString(dateTimeFormat + timeformat, dateTimeFormatInfo);
             }
             return result;
         }
@@ -394,12 +394,12 @@ namespace Fit.Windows.Presentation.Controls
                 && isEraEnglishName == true)
             {
                 {
-                    result = GetEnglishEraName(datetime.Value) + datetime.Value.ToString(dateTimeFormat, dateTimeFormatInfo as IFormatProvider);
+                    result = GetEnglishEraName(datetime.Value) + datetime.Value.ToString(dateTimeFormat, dateTimeFormatInfo);
                 }
             }
             else if(datetime != null)
             {
-                result = datetime.Value.ToString(dateTimeFormat, dateTimeFormatInfo as IFormatProvider);
+                result = datetime.Value.ToString(dateTimeFormat, dateTimeFormatInfo);
             }
             return result;
         }
@@ -411,7 +411,7 @@ namespace Fit.Windows.Presentation.Controls
             string result = string.Empty;
             if (datetime != null)
             {
-                result = datetime.Value.ToString("dddd", dateTimeFormatInfo as IFormatProvider);
+                result = datetime.Value.ToString("dddd", dateTimeFormatInfo);
             }
             return result;
         }
@@ -423,7 +423,7 @@ namespace Fit.Windows.Presentation.Controls
             string result = string.Empty;
             if (datetime != null)
             {
-                result = datetime.Value.ToString("ddd", dateTimeFormatInfo as IFormatProvider);
+                result = datetime.Value.ToString("ddd", dateTimeFormatInfo);
             }
             return result;
         }
@@ -433,12 +433,12 @@ namespace Fit.Windows.Presentation.Controls
         /// </summary>
         internal string GetYear(DateTime datetime)
         {
-            string result = datetime.ToString(yearformat, dateTimeFormatInfo as IFormatProvider);
+            string result = datetime.ToString(yearformat, dateTimeFormatInfo);
             if (dateTimeFormatInfo.Calendar is System.Globalization.JapaneseCalendar)
             {
                 // en-US is used so that "yyyy" is rendered in the Gregorian calendar, not in the
                 // instance's Japanese one.
-                result += string.Format(" ({0})", datetime.ToString("yyyy", new CultureInfo("en-US").DateTimeFormat as IFormatProvider));
+                result += string.Format(" ({0})", datetime.ToString("yyyy", new CultureInfo("en-US").DateTimeFormat));
             }
             return result;
         }
@@ -447,10 +447,10 @@ namespace Fit.Windows.Presentation.Controls
         /// </summary>
         internal string GetYearMonth(DateTime datetime)
         {
-            string result = datetime.ToString(yearmonthformat, dateTimeFormatInfo as IFormatProvider);
+            string result = datetime.ToString(yearmonthformat, dateTimeFormatInfo);
             if (dateTimeFormatInfo.Calendar is System.Globalization.JapaneseCalendar)
             {
-                result += string.Format(" ({0})", datetime.ToString("yyyy", new CultureInfo("en-US").DateTimeFormat as IFormatProvider));
+                result += string.Format(" ({0})", datetime.ToString("yyyy", new CultureInfo("en-US").DateTimeFormat));
             }
             return result;
         }

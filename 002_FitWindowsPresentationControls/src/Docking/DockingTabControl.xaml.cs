@@ -217,7 +217,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
 						// the event a second time.
 						this.IsDragMode = false;
 						this.startDragPoint = new Point(0, 0);
-						((FrameworkElement)sender).ReleaseMouseCapture();
+						frameworkElement.ReleaseMouseCapture();
 
 						this.DragStart(this,
 							new DockingDragFloatingEventArgs(e.GetPosition(frameworkElement),

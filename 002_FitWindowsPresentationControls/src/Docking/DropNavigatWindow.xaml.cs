@@ -77,7 +77,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
             position.X -= this.Left;
             position.Y -= this.Top;
             // 96 is the fixed Width/Height of PanelOverNavi in the XAML; change both together.
-            this.PanelOverNavi.Margin = new Thickness((int)(position.X + ((double)size.Width - 96) / 2), (int)(position.Y + ((double)size.Height - 96) / 2), 0, 0);
+            this.PanelOverNavi.Margin = new Thickness((int)(position.X + (size.Width - 96) / 2), (int)(position.Y + (size.Height - 96) / 2), 0, 0);
             this.PanelOverNavi.Visibility = Visibility.Visible;
             this.TopDock.Visibility = Visibility.Visible;
             this.BottomDock.Visibility = Visibility.Visible;
