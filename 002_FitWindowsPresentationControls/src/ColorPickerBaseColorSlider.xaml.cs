@@ -161,9 +161,7 @@ namespace Fit.Windows.Presentation.Controls
             else
                 heightDifference = (borderColorPain.ActualHeight * (value / 360));
 
-            var pos = new Point(0, heightDifference);
-
-            SetSelectedColor(pos);
+            SetSelectedColor(new Point(0, heightDifference));
         }
 
         /// <summary>
@@ -172,8 +170,7 @@ namespace Fit.Windows.Presentation.Controls
         /// <param name="Color">The color.</param>
         public void SetSelectedColor(Color Color)
         {
-            var hsv = ColorUtilities.ConvertRgbToHsv(Color.R, Color.G, Color.B);
-            Value = hsv.H;
+            Value = ColorUtilities.ConvertRgbToHsv(Color.R, Color.G, Color.B).H;
         }
 
         internal void SetBaseColor(double heightDifference)

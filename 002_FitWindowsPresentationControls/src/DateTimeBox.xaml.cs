@@ -419,8 +419,7 @@ namespace Fit.Windows.Presentation.Controls
                     second = InternalValue.Value.Second;
                 }
                 DateTime dt = calender.SelectedDateTime.Value;
-                var newInternalValue = new DateTime(dt.Year, dt.Month, dt.Day, hour, minute, second);
-                InternalValue = newInternalValue;
+                InternalValue = new DateTime(dt.Year, dt.Month, dt.Day, hour, minute, second);
                 IsDropDownOpen = false;
             }
         }
@@ -485,8 +484,7 @@ namespace Fit.Windows.Presentation.Controls
         {
             if (InternalValue != null)
             {
-                var newInternalValue = InternalValue.Value;
-                textBox.Text = calenderDateTimeFormater.GetFormatString(newInternalValue);
+                textBox.Text = calenderDateTimeFormater.GetFormatString(InternalValue.Value);
             }
             else
             {

@@ -47,9 +47,8 @@ namespace Fit.Windows.Presentation.Controls
         private static void SelectedFontPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var fb = d as FontsComboBox;
-            var font = e.NewValue as FontFamily;
             // A value not among the listed fonts leaves the ComboBox with no selection.
-            fb.fontComboBox.SelectedItem = font;
+            fb.fontComboBox.SelectedItem = e.NewValue as FontFamily;
         }
 
         /// <summary>
@@ -64,8 +63,7 @@ namespace Fit.Windows.Presentation.Controls
             // passes through unchanged.
             if (font != null && font != fb.fontComboBox.SelectedItem)
             {
-                var fa = baseValue as FontFamily;
-                foreach (var item in fa.FamilyNames.Values)
+                foreach (var item in font.FamilyNames.Values)
                 {
                     if (fb.fonts.ContainsKey(item))
                     {

@@ -14,9 +14,7 @@ namespace Fit.Windows.Presentation.Controls
 
         public static bool IsHoliday(DateTime dateTime)
         {
-            var holidayString = GetHoliday(dateTime);
-
-            return !holidayString.Equals(string.Empty);
+            return !GetHoliday(dateTime).Equals(string.Empty);
         }
 
         private static string GetHoliday(DateTime dateTime)

@@ -195,8 +195,7 @@ namespace Fit.Windows.Presentation.Controls
                 // Gray32Float has no alpha channel. Masking the grey bitmap with the original
                 // keeps transparent pixels transparent, and opacity 0.5 dims the result.
                 iconImage.Source = disabledImageSource;
-                var brush = new ImageBrush(imageSource);
-                iconImage.OpacityMask = brush;
+                iconImage.OpacityMask = new ImageBrush(imageSource);
                 iconImage.Opacity = 0.5;
             }
             // LayoutTransform, unlike RenderTransform, makes the grid size itself around the

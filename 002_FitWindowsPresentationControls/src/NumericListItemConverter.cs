@@ -19,10 +19,7 @@ namespace Fit.Windows.Presentation.Controls
         {
             if (value == null || value.Equals(Double.NaN))
                 return string.Empty;
-            String valueString = (String)parameter;
-
-            decimal currentValue = (decimal)value;
-            return currentValue.ToString(valueString);
+            return ((decimal)value).ToString((String)parameter);
         }
 
         public object ConvertBack(object value, Type targetType,

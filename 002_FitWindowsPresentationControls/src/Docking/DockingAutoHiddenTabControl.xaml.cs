@@ -42,8 +42,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 // stops the TabControl from selecting the tab.
                 if (e.ClickCount.Equals(1))
                 {
-                    FrameworkElement obj = (FrameworkElement)sender;
-                    OnShowOverlayPanel(obj);
+                    OnShowOverlayPanel((FrameworkElement)sender);
                     e.Handled = true;
                 }
             }

@@ -494,8 +494,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
                         docking.DockPath.Add(dock);
                     }
                     docking.Contents.Add(e.DockingContent);
-                    var downargs = new DockingDragFloatingEventArgs(e.MousePosition, e.WindowPosition, docking, e.DockingContent, true, this);
-                    DockingTypeToVisibleToFloating(this, downargs);
+                    DockingTypeToVisibleToFloating(this, new DockingDragFloatingEventArgs(e.MousePosition, e.WindowPosition, docking, e.DockingContent, true, this));
                     // The temporary group is emptied after the handlers return, so they must take
                     // the content out during the call.
                     docking.Contents.Clear();
