@@ -35,9 +35,8 @@ namespace Router
         public static RoutingHandler GetInstance(Settings settings)
         {
             List<RoutingDefinition> routingList = Routes.Create(settings);
-            RoutingHandler instance = new RoutingHandler()
+            return new RoutingHandler()
             { InnerHandler = new RoutingDispatcher(routingList, settings) };
-            return instance;
         }
     }
 }

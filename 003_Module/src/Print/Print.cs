@@ -39,8 +39,7 @@ namespace Print
 
             // Always false; it reaches the controller as "PrinterSelectDialogMode" at print time.
             dialogmode = false;
-            Hashtable props = new Hashtable();
-            Initialize(props);
+            Initialize(new Hashtable());
         }
 
         public Print(string dataPath, Settings settings, ILogger logger)
@@ -49,8 +48,7 @@ namespace Print
             DataPath = dataPath;
 
             dialogmode = false;
-            Hashtable props = new Hashtable();
-            Initialize(props);
+            Initialize(new Hashtable());
         }
 
         private void Initialize(IDictionary props)

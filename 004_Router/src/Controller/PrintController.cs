@@ -58,15 +58,13 @@ namespace Router.Controller
             if (!string.IsNullOrEmpty(param.printer))
             {
                 // 印刷プリンタ名
-                var printerName = HttpUtility.UrlDecode(param.printer);
-                print.SetPrinter(printerName);
+                print.SetPrinter(HttpUtility.UrlDecode(param.printer));
             }
 
             if (!string.IsNullOrEmpty(param.docname))
             {
                 // 印刷ドキュメント名
-                var docName = HttpUtility.UrlDecode(param.docname);
-                print.SetDocName(docName);
+                print.SetDocName(HttpUtility.UrlDecode(param.docname));
             }
 
             if (0 < param.printdialogmode)

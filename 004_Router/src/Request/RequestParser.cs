@@ -211,11 +211,7 @@ namespace Router.Request
             logger.Debug(string.Format("RequestUri    =[{0}]", request.RequestUri));
             foreach (System.Collections.Generic.KeyValuePair<string, System.Collections.Generic.IEnumerable<string>> param in request.Headers)
             {
-                string key = param.Key;
-                List<string> value = param.Value.ToList<string>();
-                string value2 = string.Join(",", value);
-
-                logger.Debug(string.Format("Headers:{0} =[{1}]", key, value2));
+                logger.Debug(string.Format("Headers:{0} =[{1}]", param.Key, string.Join(",", param.Value)));
             }
             logger.Debug(string.Format("================="));
 

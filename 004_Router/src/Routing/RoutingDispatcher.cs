@@ -55,10 +55,7 @@ namespace Router.Routing
             }
             Dictionary<string, string> routingParams
                 = CreateRoutingParams(routing.Path, request.RequestUri.LocalPath);
-            Task<HttpResponseMessage> val =
-                routing.Callback.DynamicInvoke(request, routingParams, Settings) as Task<HttpResponseMessage>;
-
-            return val;
+            return routing.Callback.DynamicInvoke(request, routingParams, Settings) as Task<HttpResponseMessage>;
         }
 
         /// <summary>

@@ -156,9 +156,8 @@ namespace Module.Rendering
                         // 表示サイズに展開したプレビューを保存する
                         previewimage.Save(previewStream, ImageFormat.Png);
                         // 返却用にbase64化
-                        var streambytes = previewStream.ToArray();
                         // The result is a data URI that can be placed directly in an img src.
-                        image_data = "data:image/png;base64," + Convert.ToBase64String(streambytes);
+                        image_data = "data:image/png;base64," + Convert.ToBase64String(previewStream.ToArray());
                     }
                 }
             }
@@ -307,9 +306,7 @@ namespace Module.Rendering
             stream.Seek(0, System.IO.SeekOrigin.Begin);
 
             // 最大ページ数取得
-            PrintDataParser parse = new PrintDataParser(stream, Logger);
-
-            return parse.getPageCount();
+            return new PrintDataParser(stream, Logger).getPageCount();
         }
 
         /// <summary>
