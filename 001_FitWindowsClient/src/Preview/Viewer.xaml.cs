@@ -455,8 +455,7 @@ namespace Fit.Windows.Client.Preview
 
             // For example, a 800 pixel wide view and a 1580 pixel wide page give (800 - 10) / 1580
             // = 0.5.
-            double widthRateValue = (this.viewWidth - Viewer.offset * 2) / this.CurrentPageData.OrignalImageWidth;
-            this.ZoomToRate(widthRateValue);
+            this.ZoomToRate((this.viewWidth - Viewer.offset * 2) / this.CurrentPageData.OrignalImageWidth);
         }
 
         /// <summary>
@@ -469,8 +468,7 @@ namespace Fit.Windows.Client.Preview
                 return;
             }
 
-            double heightRateValue = (this.viewHeight - Viewer.offset * 2) / this.CurrentPageData.OrignalImageHeight;
-            this.ZoomToRate(heightRateValue);
+            this.ZoomToRate((this.viewHeight - Viewer.offset * 2) / this.CurrentPageData.OrignalImageHeight);
         }
 
         /// <summary>

@@ -494,10 +494,8 @@ namespace Fit.Windows.Client.Spooler
             try
             {
                 UdpClient sc = new UdpClient();
-                IPAddress ipSt_Agent = _agent;
-
                 //ipSt.port:161固定
-                PacketSupport outPacket = new PacketSupport(ToByteArray(_commandPacket), _commandPacket.Length, new IPEndPoint(ipSt_Agent, 161));
+                PacketSupport outPacket = new PacketSupport(ToByteArray(_commandPacket), _commandPacket.Length, new IPEndPoint(_agent, 161));
                 // Receive blocks for at most timeoutSec seconds, then throws.
                 sc.Client.ReceiveTimeout = timeoutSec * 1000;
 

@@ -134,13 +134,12 @@ namespace Fit.Windows.Client.Spooler
         // @return 
         private LogSettings GetLogSettings()
         {
-            LogSettings result = new LogSettings()
+            return new LogSettings()
             {
                 LogLevel = StandardLogger.Level.Info,
                 LogFolder = Path.GetDirectoryName(
                    Process.GetCurrentProcess().MainModule.FileVersionInfo.FileName)
             };
-            return result;
         }
 
         /// <summary>

@@ -519,8 +519,7 @@ namespace Fit.Windows.Client.Print.Dialog.WPF
         private void SetWindowStyle()
         {
             // Settings
-            WindowInteropHelper wiHelper = new WindowInteropHelper(this);
-            IntPtr hwnd = wiHelper.Handle;
+            IntPtr hwnd = new WindowInteropHelper(this).Handle;
             IntPtr hmenu = Win32Wrapper.GetSystemMenu(hwnd, false);// Get system menu 
             int menuCount = Win32Wrapper.GetMenuItemCount(hmenu);
             // Removes by position using the count read before any other removal, so it must run
