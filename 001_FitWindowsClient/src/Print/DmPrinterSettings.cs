@@ -123,7 +123,7 @@ namespace Fit.Windows.Client.Print
             int iBufSize;
             int result;
             Win32Wrapper.DEVMODE pIn;
-            Win32Wrapper.DEVMODE pIn2;
+            Win32Wrapper.DEVMODE pOut;
             IntPtr hDefaultDC;
             IntPtr devMode = IntPtr.Zero;
             IntPtr devModeIn = IntPtr.Zero;
@@ -163,7 +163,7 @@ namespace Fit.Windows.Client.Print
                             return hDC;
                         }
                         pIn = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devMode, typeof(Win32Wrapper.DEVMODE));
-                        pIn2 = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devMode, typeof(Win32Wrapper.DEVMODE));
+                        pOut = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devMode, typeof(Win32Wrapper.DEVMODE));
                         // The buffer keeps the public fields plus the driver-private tail, so the
                         // driver's own settings survive the round trip.
                         int size = pIn.dmSize + pIn.dmDriverExtra;
@@ -183,7 +183,7 @@ namespace Fit.Windows.Client.Print
                         Logger.Debug(string.Format("ppDevMode:{0}", devMode));
                         Marshal.Copy(buffer_devMode_in, 0, devMode, buffer_devMode_in.Length);
                         pIn = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devMode, typeof(Win32Wrapper.DEVMODE));
-                        pIn2 = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devMode, typeof(Win32Wrapper.DEVMODE));
+                        pOut = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devMode, typeof(Win32Wrapper.DEVMODE));
                         if (devMode != IntPtr.Zero)
                         {
                             Marshal.FreeHGlobal(devMode);
@@ -214,13 +214,13 @@ namespace Fit.Windows.Client.Print
                     devModeOut_t = Marshal.AllocHGlobal(iBufSize);
                     Logger.Debug(string.Format("ptrOut:{0}", devModeOut_t));
                     pIn = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devModeIn, typeof(Win32Wrapper.DEVMODE));
-                    // pIn2 is read from uninitialised memory here; it is overwritten later from
+                    // pOut is read from uninitialised memory here; it is overwritten later from
                     // the driver's output before use.
-                    pIn2 = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devModeOut_t, typeof(Win32Wrapper.DEVMODE));
-                    int num = pIn.dmSize + pIn.dmDriverExtra;
-                    buffer_devMode_in = new byte[num];
+                    pOut = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devModeOut_t, typeof(Win32Wrapper.DEVMODE));
+                    int devModeSize = pIn.dmSize + pIn.dmDriverExtra;
+                    buffer_devMode_in = new byte[devModeSize];
                     Logger.Debug(string.Format("buffer_devMode_in:{0}", buffer_devMode_in));
-                    Marshal.Copy(devModeIn, buffer_devMode_in, 0, num);
+                    Marshal.Copy(devModeIn, buffer_devMode_in, 0, devModeSize);
                     if (devModeIn != IntPtr.Zero)
                     {
                         Marshal.FreeHGlobal(devModeIn);
@@ -248,15 +248,15 @@ namespace Fit.Windows.Client.Print
 
                 // The size is queried again with hWnd; the output buffer must be that full driver
                 // size, not just dmSize.
-                int num2 = Win32Wrapper.DocumentProperties(hWnd, hPrinter, pcPrinterName, IntPtr.Zero, IntPtr.Zero, 0);
-                devModeIn = Marshal.AllocHGlobal(num2);
+                int driverDevModeSize = Win32Wrapper.DocumentProperties(hWnd, hPrinter, pcPrinterName, IntPtr.Zero, IntPtr.Zero, 0);
+                devModeIn = Marshal.AllocHGlobal(driverDevModeSize);
                 Marshal.StructureToPtr(pIn, devModeIn, true);
                 // Only the public dmSize bytes are overwritten, so the driver-private tail from
                 // the original read is kept in the input buffer.
                 Marshal.Copy(devModeIn, buffer_devMode_in, 0, pIn.dmSize);
                 // 印刷状態を取得
-                buffer_devMode_out = new byte[num2];
-                devModeOut_t = Marshal.AllocHGlobal(num2);
+                buffer_devMode_out = new byte[driverDevModeSize];
+                devModeOut_t = Marshal.AllocHGlobal(driverDevModeSize);
                 // Flags: DM_IN_BUFFER (8) and DM_OUT_BUFFER (2), plus DM_IN_PROMPT (4) only when a
                 // window is given, so with hWnd the driver dialog can change the settings.
                 result = Win32Wrapper.DocumentProperties(hWnd, hPrinter, pcPrinterName, buffer_devMode_out, buffer_devMode_in, ((hWnd == IntPtr.Zero) ? 0 : Win32Wrapper.DM_IN_PROMPT) | Win32Wrapper.DM_IN_BUFFER | Win32Wrapper.DM_OUT_BUFFER);
@@ -267,8 +267,8 @@ namespace Fit.Windows.Client.Print
                     buffer_devMode_out = (byte[])buffer_devMode_in.Clone();
                 }
                 Marshal.Copy(buffer_devMode_out, 0, devModeOut_t, buffer_devMode_out.Length);
-                pIn2 = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devModeOut_t, typeof(Win32Wrapper.DEVMODE));
-                OutputDevModeLog(pIn2, "pOut");
+                pOut = (Win32Wrapper.DEVMODE)Marshal.PtrToStructure(devModeOut_t, typeof(Win32Wrapper.DEVMODE));
+                OutputDevModeLog(pOut, "pOut");
                 // ==============================================================================================================
 
                 // プリンタ情報をデバイスにセット
@@ -316,7 +316,7 @@ namespace Fit.Windows.Client.Print
                 Logger.Debug(string.Format("lpPaperInfo.FeedTray={0}", lpPaperInfo.FeedTray));
 
                 // Mode 1 treats FeedTray as a 1-based position in the driver's DC_BINS list, e.g.
-                // FeedTray 2 selects unsrc[1]; values of 0 or beyond the list leave the source
+                // FeedTray 2 selects bins[1]; values of 0 or beyond the list leave the source
                 // unchanged.
                 if (nTrayMode == 1)
                 {
@@ -326,11 +326,11 @@ namespace Fit.Windows.Client.Print
                     if (iPaperSrcCnt > 0 && lpPaperInfo.FeedTray > 0 && lpPaperInfo.FeedTray <= iPaperSrcCnt)
                     {
                         // プリンターが返してきたビンの情報
-                        ushort[] unsrc = new ushort[iPaperSrcCnt];
+                        ushort[] bins = new ushort[iPaperSrcCnt];
                         // プリンターがサポートしているビンリストを取得
-                        Win32Wrapper.DeviceCapabilities(pcPrinterName, pcPortName, Win32Wrapper.DeviceCapabilitiesFlags.DC_BINS, unsrc, IntPtr.Zero);
+                        Win32Wrapper.DeviceCapabilities(pcPrinterName, pcPortName, Win32Wrapper.DeviceCapabilitiesFlags.DC_BINS, bins, IntPtr.Zero);
 
-                        pIn.dmDefaultSource = (short)unsrc[lpPaperInfo.FeedTray - 1];
+                        pIn.dmDefaultSource = (short)bins[lpPaperInfo.FeedTray - 1];
                         pIn.dmFields |= Win32Wrapper.DM.DefaultSource;
                     }
                 }
@@ -362,14 +362,14 @@ namespace Fit.Windows.Client.Print
                         if (iPaperSrcCnt > 0)
                         {
                             // プリンターが返してきたビンの情報
-                            ushort[] unsrc = new ushort[iPaperSrcCnt];
+                            ushort[] bins = new ushort[iPaperSrcCnt];
                             // プリンターがサポートしているビンリストを取得
-                            Win32Wrapper.DeviceCapabilities(pcPrinterName, pcPortName, Win32Wrapper.DeviceCapabilitiesFlags.DC_BINS, unsrc, IntPtr.Zero);
+                            Win32Wrapper.DeviceCapabilities(pcPrinterName, pcPortName, Win32Wrapper.DeviceCapabilitiesFlags.DC_BINS, bins, IntPtr.Zero);
                             // ビン位置を調査
                             int binIndex;
                             for (binIndex = 0; binIndex < iPaperSrcCnt; binIndex++)
                             {
-                                if (paperSource == unsrc[binIndex]) break;
+                                if (paperSource == bins[binIndex]) break;
                             }
                             if (binIndex != iPaperSrcCnt)
                             {
@@ -455,21 +455,21 @@ namespace Fit.Windows.Client.Print
         private short GetPaperSource(int iDev)
         {
             short result;
-            int num = -1;
-            short[] array = new short[32];
-            if (num == -1)
+            int paperSourceCount = -1;
+            short[] paperSourceTable = new short[32];
+            if (paperSourceCount == -1)
             {
-                num = this.GetPaperSourceInfo(num, out array);
+                paperSourceCount = this.GetPaperSourceInfo(paperSourceCount, out paperSourceTable);
             }
             // Trays above the count fall back to entry 0, and 0 makes SetTray skip setting the
             // source; negative values throw.
-            if (iDev > num)
+            if (iDev > paperSourceCount)
             {
-                result = array[0];
+                result = paperSourceTable[0];
             }
             else
             {
-                result = array[iDev];
+                result = paperSourceTable[iDev];
             }
             return result;
         }

@@ -30,10 +30,10 @@ namespace Fit.Windows.Client.Print
 				List<String> result = new List<String>();
 
 				IntPtr hPrinter = IntPtr.Zero;
-				IntPtr asTmp = IntPtr.Zero;
+				IntPtr pPrinterEnum = IntPtr.Zero;
 				UInt32 i;
 				UInt32 dwSize = 0;
-				UInt32 dwSize2 = 0;
+				UInt32 dwNeeded = 0;
 				UInt32 dwNrPrinters = 0;
 	
 				try
@@ -41,19 +41,19 @@ namespace Fit.Windows.Client.Print
 					Win32Wrapper.PrinterEnumFlags Flags = Win32Wrapper.PrinterEnumFlags.PRINTER_ENUM_LOCAL | Win32Wrapper.PrinterEnumFlags.PRINTER_ENUM_CONNECTIONS;
 					// With no printers installed the first call can succeed with a size of zero,
 					// and the property then returns an empty list.
-					if (Win32Wrapper.EnumPrinters(Flags, null, 2, asTmp, dwSize, ref dwSize2, ref dwNrPrinters)==false)
+					if (Win32Wrapper.EnumPrinters(Flags, null, 2, pPrinterEnum, dwSize, ref dwNeeded, ref dwNrPrinters)==false)
 					{
 						// The first EnumPrinters call passes no buffer so that it fails and
-						// reports the required byte count in dwSize2; the second call fills a
+						// reports the required byte count in dwNeeded; the second call fills a
 						// buffer of exactly that size.
-						asTmp = Marshal.AllocHGlobal((Int32)dwSize2);
-						dwSize = dwSize2;
+						pPrinterEnum = Marshal.AllocHGlobal((Int32)dwNeeded);
+						dwSize = dwNeeded;
 
-						if (Win32Wrapper.EnumPrinters(Flags, null, 2, asTmp, dwSize, ref dwSize2, ref dwNrPrinters))
+						if (Win32Wrapper.EnumPrinters(Flags, null, 2, pPrinterEnum, dwSize, ref dwNeeded, ref dwNrPrinters))
 						{
 							Win32Wrapper.PRINTER_INFO_2_TMP psInfo = new Win32Wrapper.PRINTER_INFO_2_TMP();
 
-							Int64 pTmp = asTmp.ToInt64();
+							Int64 pTmp = pPrinterEnum.ToInt64();
 							int increment = Marshal.SizeOf(psInfo);
 
 							// The buffer begins with dwNrPrinters fixed-size PRINTER_INFO_2
@@ -97,9 +97,9 @@ namespace Fit.Windows.Client.Print
 						Win32Wrapper.ClosePrinter(hPrinter);
 					}
 
-					if (asTmp != IntPtr.Zero)
+					if (pPrinterEnum != IntPtr.Zero)
 					{
-						Marshal.FreeHGlobal(asTmp);
+						Marshal.FreeHGlobal(pPrinterEnum);
 					}
 				}
 			}

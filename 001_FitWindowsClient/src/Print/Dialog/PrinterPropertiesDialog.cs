@@ -77,42 +77,42 @@ namespace Fit.Windows.Client.Print.Dialog
                 return false;
 
 
-            IntPtr nbuffer = IntPtr.Zero;
-            IntPtr optz = IntPtr.Zero;
-            IntPtr rbuffer = IntPtr.Zero;
+            IntPtr printerInfoBuffer = IntPtr.Zero;
+            IntPtr devModeOut = IntPtr.Zero;
+            IntPtr currentDevMode = IntPtr.Zero;
             IntPtr hDevMode = IntPtr.Zero;
             try
             {
                 // 分配非托管内存
-                nbuffer = Marshal.AllocHGlobal((int)nsize);
+                printerInfoBuffer = Marshal.AllocHGlobal((int)nsize);
                 // 获取打印机设备模式
                 hDevMode = ps.GetHdevmode(ps.DefaultPageSettings);
-                rbuffer = Win32Wrapper.GlobalLock(hDevMode);
+                currentDevMode = Win32Wrapper.GlobalLock(hDevMode);
                 // 获取打印信息
-                if (!Win32Wrapper.GetPrinter(_Handle, 2, nbuffer, nsize, out nsize))
+                if (!Win32Wrapper.GetPrinter(_Handle, 2, printerInfoBuffer, nsize, out nsize))
                     return false;
                 // 获取打印信息2
-                Win32Wrapper.PRINTER_INFO_2 printerInfo = (Win32Wrapper.PRINTER_INFO_2)Marshal.PtrToStructure(nbuffer, typeof(Win32Wrapper.PRINTER_INFO_2));
+                Win32Wrapper.PRINTER_INFO_2 printerInfo = (Win32Wrapper.PRINTER_INFO_2)Marshal.PtrToStructure(printerInfoBuffer, typeof(Win32Wrapper.PRINTER_INFO_2));
                 // 将当前的设备模式设置到打印信息内
-                printerInfo.pDevMode = rbuffer;
+                printerInfo.pDevMode = currentDevMode;
 
                 // 显示打印机属性对话框
-                optz = Marshal.AllocHGlobal(Win32Wrapper.DocumentProperties(hwnd, _Handle, ps.PrinterName, IntPtr.Zero, IntPtr.Zero, 0));
-                // The first DocumentProperties call, with mode 0, returns the size that optz is
+                devModeOut = Marshal.AllocHGlobal(Win32Wrapper.DocumentProperties(hwnd, _Handle, ps.PrinterName, IntPtr.Zero, IntPtr.Zero, 0));
+                // The first DocumentProperties call, with mode 0, returns the size that devModeOut is
                 // allocated with. This call starts from the current device mode, shows the driver
-                // window and writes the result into optz. The result is copied into ps only on
+                // window and writes the result into devModeOut. The result is copied into ps only on
                 // IDOK.
-                int iresult = Win32Wrapper.DocumentProperties(hwnd, _Handle, ps.PrinterName, optz, printerInfo.pDevMode, Win32Wrapper.DM_IN_BUFFER | Win32Wrapper.DM_OUT_BUFFER | Win32Wrapper.DM_IN_PROMPT);
+                int iresult = Win32Wrapper.DocumentProperties(hwnd, _Handle, ps.PrinterName, devModeOut, printerInfo.pDevMode, Win32Wrapper.DM_IN_BUFFER | Win32Wrapper.DM_OUT_BUFFER | Win32Wrapper.DM_IN_PROMPT);
                 if (iresult == Win32Wrapper.IDOK)
-                    ps.SetHdevmode(optz);
+                    ps.SetHdevmode(devModeOut);
 
             }
             finally
             {
-                if (nbuffer != IntPtr.Zero)
-                    Marshal.FreeHGlobal(nbuffer);
-                if (optz != IntPtr.Zero)
-                    Marshal.FreeHGlobal(optz);
+                if (printerInfoBuffer != IntPtr.Zero)
+                    Marshal.FreeHGlobal(printerInfoBuffer);
+                if (devModeOut != IntPtr.Zero)
+                    Marshal.FreeHGlobal(devModeOut);
                 // hDevMode came from GetHdevmode and was locked above, so it is unlocked before it
                 // is freed. This runs on every exit path, including the early return false.
                 if (hDevMode != IntPtr.Zero)
