@@ -179,98 +179,98 @@ namespace Fit.Windows.Client.Spooler
         {
             string m = string.Format("Snmp[{0}] : createCommandPacket : ", _info);
             int ptr = 0;
-            sbyte[] rangeA = new sbyte[0x800];
+            sbyte[] message = new sbyte[0x800];
 
             // コミュニティ名
             sbyte[] community = ToSByteArray(System.Text.Encoding.UTF8.GetBytes(_community));
             // バージョン
-            rangeA[ptr++] = 0x02;
-            rangeA[ptr++] = 0x01;
+            message[ptr++] = 0x02;
+            message[ptr++] = 0x01;
             // Values are encoded as INTEGER tag 02, length 01, then the value byte.
-            rangeA[ptr++] = (sbyte)(_version - 1);
+            message[ptr++] = (sbyte)(_version - 1);
             // コミュニティ名
-            rangeA[ptr++] = 0x04;
+            message[ptr++] = 0x04;
             // Assumes the community fits in 127 bytes; a longer one would need a multi-byte BER
             // length.
-            rangeA[ptr++] = (sbyte)(community.Length);
+            message[ptr++] = (sbyte)(community.Length);
             for (int i = 0; i < community.Length; i++)
             {
-                rangeA[ptr++] = community[i];
+                message[ptr++] = community[i];
             }
             //コマンドタイプ
-            rangeA[ptr++] = cmdType;
-            int sav_1 = ptr;
+            message[ptr++] = cmdType;
+            int pduOffset = ptr;
             ptr = 0;
 
             // RequestID
-            sbyte[] requestID = new sbyte[0x800];
-            requestID[ptr++] = 0x02;
-            requestID[ptr++] = 0x01;
-            requestID[ptr++] = GetNextSeqNo;
+            sbyte[] pdu = new sbyte[0x800];
+            pdu[ptr++] = 0x02;
+            pdu[ptr++] = 0x01;
+            pdu[ptr++] = GetNextSeqNo;
             // Error-status エラー状態
-            requestID[ptr++] = 0x02;
-            requestID[ptr++] = 0x01;
-            requestID[ptr++] = 0; //NO ERROR
+            pdu[ptr++] = 0x02;
+            pdu[ptr++] = 0x01;
+            pdu[ptr++] = 0; //NO ERROR
             // Error-Index エラー位置
-            requestID[ptr++] = 0x02;
-            requestID[ptr++] = 0x01;
-            requestID[ptr++] = 0; //No Error
+            pdu[ptr++] = 0x02;
+            pdu[ptr++] = 0x01;
+            pdu[ptr++] = 0; //No Error
             // バインド変数リスト 
-            requestID[ptr++] = 0x30;   //Sequence
-            int sav_2 = ptr; // バインド変数リストの挿入位置を保存
+            pdu[ptr++] = 0x30;   //Sequence
+            int varbindListOffset = ptr; // バインド変数リストの挿入位置を保存
             ptr = 0;
 
             // バインド変数
-            sbyte[] rangeB = new sbyte[0x400];
+            sbyte[] varbindList = new sbyte[0x400];
             for (int i = 0; i < _snmpOid.Length; i++)
             {
                 sbyte[] oidByte = _snmpOid[i].OidBytes;
 
                 var oidByteLength = oidByte.Length;
-                sbyte[] rSeq2 = new sbyte[oidByteLength + 2];
-                Array.Copy(oidByte, 0, rSeq2, 0, oidByteLength);
+                sbyte[] varbind = new sbyte[oidByteLength + 2];
+                Array.Copy(oidByte, 0, varbind, 0, oidByteLength);
                 // Each varbind is the OID's own encoded bytes followed by NULL (05 00) as the
                 // requested value.
-                rSeq2[oidByteLength + 0] = 0x05;
-                rSeq2[oidByteLength + 1] = 0x00;
-                rSeq2 = addLength(rSeq2, oidByteLength + 2);
+                varbind[oidByteLength + 0] = 0x05;
+                varbind[oidByteLength + 1] = 0x00;
+                varbind = addLength(varbind, oidByteLength + 2);
 
-                rangeB[ptr++] = 0x30;
-                for (int j = 0; j < rSeq2.Length; j++)
+                varbindList[ptr++] = 0x30;
+                for (int j = 0; j < varbind.Length; j++)
                 {
-                    rangeB[ptr++] = rSeq2[j];
+                    varbindList[ptr++] = varbind[j];
                 }
             }
-            // The length is read from ptr because rangeB is a fixed 0x400 buffer. Without it, the
+            // The length is read from ptr because varbindList is a fixed 0x400 buffer. Without it, the
             // whole buffer would be copied.
-            rangeB = addLength(rangeB, ptr);
-            ptr = sav_2;
-            for (int i = 0; i < rangeB.Length; i++)
+            varbindList = addLength(varbindList, ptr);
+            ptr = varbindListOffset;
+            for (int i = 0; i < varbindList.Length; i++)
             {
-                requestID[ptr++] = rangeB[i];
+                pdu[ptr++] = varbindList[i];
             }
-            requestID = addLength(requestID, ptr);
-            ptr = sav_1;
-            for (int i = 0; i < requestID.Length; i++)
+            pdu = addLength(pdu, ptr);
+            ptr = pduOffset;
+            for (int i = 0; i < pdu.Length; i++)
             {
-                rangeA[ptr++] = requestID[i];
+                message[ptr++] = pdu[i];
             }
 
             // 送信パケット長
-            rangeA = addLength(rangeA, ptr);
+            message = addLength(message, ptr);
 
             // plimaryStructure ASN-1
             ptr = 0;
-            sbyte[] rangeC = new sbyte[0x800];
-            rangeC[ptr++] = 0x30; // ASN-1=Sequence
-            for (int i = 0; i < rangeA.Length; i++)
+            sbyte[] packet = new sbyte[0x800];
+            packet[ptr++] = 0x30; // ASN-1=Sequence
+            for (int i = 0; i < message.Length; i++)
             {
-                rangeC[ptr++] = rangeA[i];
+                packet[ptr++] = message[i];
             }
 
             //送信コマンドパケットの生成
             _commandPacket = new sbyte[ptr];
-            System.Array.Copy(rangeC, 0, _commandPacket, 0, ptr);
+            System.Array.Copy(packet, 0, _commandPacket, 0, ptr);
 
             Logger.Debug(HexDump(m + "cmdPacket : ", _commandPacket));
         }
