@@ -258,7 +258,7 @@ namespace Fit.Windows.Presentation.Controls
         {
             if (e.PreviousSize.Height > 0)
             {
-                baseColorSlider.SetBaseColor(e.NewSize.Height / e.PreviousSize.Height);
+                baseColorSlider.ScaleMarkers(e.NewSize.Height / e.PreviousSize.Height);
             }
             else
             {

@@ -173,7 +173,7 @@ namespace Fit.Windows.Presentation.Controls
             Value = ColorUtilities.ConvertRgbToHsv(Color.R, Color.G, Color.B).H;
         }
 
-        internal void SetBaseColor(double heightDifference)
+        internal void ScaleMarkers(double heightDifference)
         {
             // Scales the marker's current top (plus the 1 px offset) by the factor, e.g. top 49
             // with factor 2 gives 100, so the new top is 99.

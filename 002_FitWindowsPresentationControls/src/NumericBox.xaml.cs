@@ -43,15 +43,15 @@ namespace Fit.Windows.Presentation.Controls {
         ///
         /// 천단위 구분자 여부.
         ///
-        public static readonly DependencyProperty ThousandsSeparatorProperty = DependencyProperty.Register("ThousandsSeparator", typeof(bool), typeof(NumericBox), new PropertyMetadata(false, OnIsCommaDelimiterChanged));
+        public static readonly DependencyProperty ThousandsSeparatorProperty = DependencyProperty.Register("ThousandsSeparator", typeof(bool), typeof(NumericBox), new PropertyMetadata(false, OnFormatOptionChanged));
         ///
         /// 0 제거 여부.
         ///
-        public static readonly DependencyProperty IsViewZeroValueProperty = DependencyProperty.Register("IsViewZeroValue", typeof(bool), typeof(NumericBox), new PropertyMetadata(true, OnIsCommaDelimiterChanged));
+        public static readonly DependencyProperty IsViewZeroValueProperty = DependencyProperty.Register("IsViewZeroValue", typeof(bool), typeof(NumericBox), new PropertyMetadata(true, OnFormatOptionChanged));
         ///
         /// 100자리 0 제거 여부.
         ///
-        public static readonly DependencyProperty IsViewDecimalPlacesZeroValueProperty = DependencyProperty.Register("IsViewDecimalPlacesZeroValue", typeof(bool), typeof(NumericBox), new PropertyMetadata(true, OnIsCommaDelimiterChanged));
+        public static readonly DependencyProperty IsViewDecimalPlacesZeroValueProperty = DependencyProperty.Register("IsViewDecimalPlacesZeroValue", typeof(bool), typeof(NumericBox), new PropertyMetadata(true, OnFormatOptionChanged));
         ///
         /// 소수점 단위.
         ///
@@ -401,7 +401,7 @@ namespace Fit.Windows.Presentation.Controls {
         ///
         /// 천 단위로 ,가 들어가는지 체크후 재정의
         ///
-        private static void OnIsCommaDelimiterChanged( DependencyObject d, DependencyPropertyChangedEventArgs e ) {
+        private static void OnFormatOptionChanged( DependencyObject d, DependencyPropertyChangedEventArgs e ) {
             ( ( NumericBox )d ).CreateRegexPattern();
         }
         ///

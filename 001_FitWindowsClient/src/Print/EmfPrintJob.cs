@@ -373,14 +373,14 @@ namespace Fit.Windows.Client.Print
                     // The device mode is reapplied only on the first page or when a header differs
                     // from the previous page's. Identical consecutive pages keep the current DC
                     // settings.
-                    if (_PrintingPage == 0 || !targetEmf.Header.CompareTo(_TmpEmfHeader))
+                    if (_PrintingPage == 0 || !targetEmf.Header.CompareTo(_PreviousEmfHeader))
                     {
                         hDc = _DmPrinterSettings.SetDeviceModeStructureEx(hDc, targetEmf.Header, hPrinter, _OutputPrinterName, ref _BufferDevMode, out outResultDevMode, pPrinter.pPortName, _TrayMode, _IsUseDriverSettings, isSetDevModeEx, IntPtr.Zero);
                         _ClientPrintEventArgs.ApiErrorInfo = _DmPrinterSettings.ErrorInfo;
                     }
                     // The header is saved even when unchanged, so the next page is always compared
                     // with the page just printed.
-                    _TmpEmfHeader = targetEmf.Header;
+                    _PreviousEmfHeader = targetEmf.Header;
 
                     double nSizeMMx = Win32Wrapper.GetDeviceCaps(hDc, HORZSIZE);
                     double nSizeMMy = Win32Wrapper.GetDeviceCaps(hDc, VERTSIZE);

@@ -52,7 +52,7 @@ namespace Fit.Windows.Client.Print
         protected WinProfile              _Profile;
 
         internal byte[]                   _BufferDevMode;
-        internal EmfHeader                _TmpEmfHeader;
+        internal EmfHeader                _PreviousEmfHeader;
 
         internal int                      _TrayMode;
 
@@ -443,14 +443,14 @@ namespace Fit.Windows.Client.Print
         {
             try
             {
-                List<int> types = new List<int>();
+                List<int> pageNumbers = new List<int>();
                 var pages = printPages.Split(',');
                 foreach (var page in pages)
                 {
-                    types.Add(Convert.ToInt32(page));
+                    pageNumbers.Add(Convert.ToInt32(page));
                 }
 
-                return types.ToArray();
+                return pageNumbers.ToArray();
             }
             catch (Exception)
             {

@@ -298,15 +298,15 @@ namespace Fit.Windows.Client.Print
                 // handle is closed.
                 PrinterHandle = hPrinter;
 
-                int lngPrinterJobPrinter = Win32Wrapper.StartDocPrinter(hPrinter, 1, diDocInfo);
+                int jobId = Win32Wrapper.StartDocPrinter(hPrinter, 1, diDocInfo);
                 // StartDocPrinter returns the spooler job ID; zero means failure.
-                if (lngPrinterJobPrinter > 0)
+                if (jobId > 0)
                 {
                     // JobID保持
-                    PrintJobBase.PrintJobID = lngPrinterJobPrinter;
-                    _ClientPrintEventArgs.PrintJobID = lngPrinterJobPrinter;
+                    PrintJobBase.PrintJobID = jobId;
+                    _ClientPrintEventArgs.PrintJobID = jobId;
 
-                    Logger.Debug(String.Format("[StartDocPrinter({0})] JobId=[{1}]", _OutputPrinterName, lngPrinterJobPrinter));
+                    Logger.Debug(String.Format("[StartDocPrinter({0})] JobId=[{1}]", _OutputPrinterName, jobId));
                     try
                     {
                         PrintPage(hPrinter);
