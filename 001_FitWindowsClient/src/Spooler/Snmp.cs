@@ -184,12 +184,12 @@ namespace Fit.Windows.Client.Spooler
             // コミュニティ名
             sbyte[] community = ToSByteArray(System.Text.Encoding.UTF8.GetBytes(_community));
             // バージョン
-            message[ptr++] = 0x02;
+            message[ptr++] = SnmpOid.DataTypeInteger;
             message[ptr++] = 0x01;
             // Values are encoded as INTEGER tag 02, length 01, then the value byte.
             message[ptr++] = (sbyte)(_version - 1);
             // コミュニティ名
-            message[ptr++] = 0x04;
+            message[ptr++] = SnmpOid.DataTypeOctetString;
             // Assumes the community fits in 127 bytes; a longer one would need a multi-byte BER
             // length.
             message[ptr++] = (sbyte)(community.Length);
@@ -204,15 +204,15 @@ namespace Fit.Windows.Client.Spooler
 
             // RequestID
             sbyte[] pdu = new sbyte[0x800];
-            pdu[ptr++] = 0x02;
+            pdu[ptr++] = SnmpOid.DataTypeInteger;
             pdu[ptr++] = 0x01;
             pdu[ptr++] = GetNextSeqNo;
             // Error-status エラー状態
-            pdu[ptr++] = 0x02;
+            pdu[ptr++] = SnmpOid.DataTypeInteger;
             pdu[ptr++] = 0x01;
             pdu[ptr++] = 0; //NO ERROR
             // Error-Index エラー位置
-            pdu[ptr++] = 0x02;
+            pdu[ptr++] = SnmpOid.DataTypeInteger;
             pdu[ptr++] = 0x01;
             pdu[ptr++] = 0; //No Error
             // バインド変数リスト 
@@ -231,7 +231,7 @@ namespace Fit.Windows.Client.Spooler
                 Array.Copy(oidByte, 0, varbind, 0, oidByteLength);
                 // Each varbind is the OID's own encoded bytes followed by NULL (05 00) as the
                 // requested value.
-                varbind[oidByteLength + 0] = 0x05;
+                varbind[oidByteLength + 0] = SnmpOid.DataTypeNull;
                 varbind[oidByteLength + 1] = 0x00;
                 varbind = addLength(varbind, oidByteLength + 2);
 

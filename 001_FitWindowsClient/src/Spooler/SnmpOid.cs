@@ -378,14 +378,14 @@ namespace Fit.Windows.Client.Spooler
             if (size > 127)
             {
                 octets = new sbyte[3 + size];
-                octets[index++] = (sbyte)(0x06);
+                octets[index++] = (sbyte)DataTypeObjectIdentifier;
                 octets[index++] = (sbyte)((size >> 7) | 0x80);
                 octets[index++] = (sbyte)(size & 0x7F);
             }
             else
             {
                 octets = new sbyte[2 + size];
-                octets[index++] = (sbyte)(0x06);
+                octets[index++] = (sbyte)DataTypeObjectIdentifier;
                 octets[index++] = (sbyte)(size);
             }
             for (int i = 0; i < size; i++)

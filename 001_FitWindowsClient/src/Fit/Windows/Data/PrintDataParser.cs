@@ -338,10 +338,10 @@ namespace Fit.Windows.Data
 
             while (true)
             {
-                byte[] buff = new Byte[100];
+                byte[] buff = new Byte[EmfHeader.HeaderLength];
                 // A trailing header shorter than 100 bytes is treated as the end of data and is
                 // not counted as a page.
-                if (this._PrintDataStream.Read(buff, 0, buff.Length) < 100)
+                if (this._PrintDataStream.Read(buff, 0, buff.Length) < EmfHeader.HeaderLength)
                 {
                     break;
                 }
@@ -529,10 +529,10 @@ namespace Fit.Windows.Data
                     }
                     else
                     {
-                        byte[] dummy_buff = new byte[100];
+                        byte[] dummy_buff = new byte[EmfHeader.HeaderLength];
                         // If the stream ends before the requested page, the result is an empty
                         // array, not an exception.
-                        if (this._PrintDataStream.Read(dummy_buff, 0, dummy_buff.Length) < 100)
+                        if (this._PrintDataStream.Read(dummy_buff, 0, dummy_buff.Length) < EmfHeader.HeaderLength)
                         {
                             this.Logger.Debug(string.Format("parse page not found"));
                             break;
