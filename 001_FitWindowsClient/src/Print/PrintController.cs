@@ -643,9 +643,9 @@ namespace Fit.Windows.Client.Print
                         Logger.Debug(String.Format("JobID[{0}] [JobStatus] Normal End.", clientPrintEventArgs.PrintJobID));
                         break;
                     }
-                    // Bit value 128 means the job has finished spooling and is kept in the queue.
-                    // Without this exit the loop would wait forever for a retained job.
-                    if ((statusVal & 128) > 0) // スプール完了かつジョブ保持
+                    // PRINTED (128) with the job still in the queue means the spooler keeps the
+                    // printed job. Without this exit the loop would wait forever for it.
+                    if ((statusVal & (int)Win32Wrapper.JOB_STATUS.PRINTED) > 0) // スプール完了かつジョブ保持
                     {
                         clientPrintEventArgs.ResultStatus = ResultStatus.SuccessKeepJob;
                         Logger.Debug(String.Format("JobID[{0}] [JobStatus] Normal End.(keep job)", clientPrintEventArgs.PrintJobID));
