@@ -20,7 +20,7 @@ namespace Fit.Windows.Presentation.Controls {
 				imageSource = value;
 				// The grey copy must exist before RefreshSource, which shows it while the item is
 				// disabled.
-				disabledSource = imageSource is BitmapSource ? GetDisabledSource() : imageSource;
+				disabledSource = GetDisabledSource();
 				RefreshSource();
 			}
 		}
@@ -58,10 +58,10 @@ namespace Fit.Windows.Presentation.Controls {
 		}
 
 		ImageSource GetDisabledSource() {
-			if(Source == null) {
-				return null;
+			// Only a bitmap gets a grey copy; null or any other ImageSource is used as it is.
+			if(!(Source is BitmapSource)) {
+				return Source;
 			}
-			// Source must be a BitmapSource here; the setter uses any other ImageSource as it is.
 			// Gray32Float has no alpha channel, so the grey copy loses transparency.
 			return new FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Gray32Float, null, 0);
 		}

@@ -78,7 +78,7 @@ namespace Fit.Windows.Presentation.Controls
             ImageTextContent itc = (ImageTextContent)d;
             // The greyscale copy is built once per Source, before RefreshSource, because the
             // disabled branch of RefreshSource reads it.
-            itc.disabledSource = itc.Source is BitmapSource ? itc.GetDisabledSource() : itc.Source;
+            itc.disabledSource = itc.GetDisabledSource();
             itc.RefreshSource();
             itc.SetContainer();
         }
@@ -141,11 +141,11 @@ namespace Fit.Windows.Presentation.Controls
             // bounds, so the text moves aside for a rotated image.
             image.LayoutTransform = new System.Windows.Media.RotateTransform(ImageAngle);
         }
-        private System.Windows.Media.Imaging.FormatConvertedBitmap GetDisabledSource()
+        private System.Windows.Media.ImageSource GetDisabledSource()
         {
-            if (Source is null)
-                return null;
-            // Source must be a BitmapSource here; the caller uses any other ImageSource as it is.
+            // Only a bitmap gets a grey copy; null or any other ImageSource is used as it is.
+            if (!(Source is BitmapSource))
+                return Source;
             return new System.Windows.Media.Imaging.FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Gray32Float, null, 0);
         }
         private System.Windows.Media.ImageSource disabledSource = null;
