@@ -53,9 +53,12 @@ namespace Tests
             return printer;
         }
 
-        private bool Print(int docNo, string docName, string printerName, byte[] data)
+        private bool Print(int docNo, string docName, string printerName, byte[] data, long receivedLength = 0, string trackId = null)
         {
-            _spooler.AddJob(new Job(new Hashtable { { "DocNo", docNo }, { "DocName", docName }, { "UserName", "user1" } }, _log));
+            var job = new Job(new Hashtable { { "DocNo", docNo }, { "DocName", docName }, { "UserName", "user1" } }, _log);
+            job.ReceivedLength = receivedLength;
+            job.TrackID = trackId;
+            _spooler.AddJob(job);
             return _spooler.DoPrint(docNo, printerName, new MemoryStream(data));
         }
 
@@ -108,6 +111,19 @@ namespace Tests
                 new[] { "H" + host, "J請求書", "Puser1", "N請求書", "l" + job.DataFileName, "U" + job.DataFileName },
                 Encoding.Default.GetString(job.ControlFile).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
             Assert.False(_spooler.ExistsJob(1));
+        }
+
+        [Fact]
+        public void FastLprJobAlreadyReceivedArrivesWhole()
+        {
+            _printer.Start();
+            AddPrinter("FAST1", PrinterConstants.PRINT_PROTOCOL_LPR_FAST);
+            byte[] data = Data(150000); // more than one 64 KB buffer
+
+            Assert.True(Print(8, "fast", "FAST1", data, data.Length));
+
+            Assert.Equal(PrintResultStatus.PRINT_RESULT_SUCCESS, Result().ResultStatus);
+            Assert.Equal(data, WaitJob(_printer, j => j.Data != null).Data);
         }
 
         [Fact]
@@ -204,6 +220,22 @@ namespace Tests
         }
 
         [Fact]
+        public void CancelledJobOnXeroxPrinterReportsInterrupt()
+        {
+            _printer.SysDescr = "FUJI XEROX stand-in";
+            _printer.Start();
+            AddPrinter("XRX", PrinterConstants.PRINT_PROTOCOL_LPR_FAST);
+
+            // only the first 64 KB buffer has been received, so the data phase waits for more
+            Print(9, "xerox", "XRX", Data(150000), 64 * 1024, "track1");
+            WaitJob(_printer, j => j.ControlFile != null);
+            Thread.Sleep(500);
+            Assert.True(System.Threading.Tasks.Task.Run(() => _spooler.CancelJob(9, "XRX")).Wait(10000), "CancelJob did not return");
+
+            Assert.Equal(PrintResultStatus.PRINT_RESULT_INTERRUPT, Result().ResultStatus);
+        }
+
+        [Fact]
         public void PrintToUnregisteredPrinterReportsFailure()
         {
             Assert.False(Print(7, "nowhere", "NOPRINTER", Data(10)));
@@ -211,6 +243,10 @@ namespace Tests
             var result = Result();
             Assert.Equal(PrintResultStatus.PRINT_RESULT_FAILURE, result.ResultStatus);
             Assert.Equal(7, result.DocNo);
+
+            // by name, for a job that was never added
+            Assert.False(_spooler.DoPrint("nosuchjob", "NOPRINTER", new MemoryStream(Data(10))));
+            Assert.Equal(PrintResultStatus.PRINT_RESULT_FAILURE, Result().ResultStatus);
         }
 
         private class QuietLogger : ILogger

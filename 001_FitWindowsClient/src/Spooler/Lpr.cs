@@ -590,9 +590,10 @@ namespace Fit.Windows.Client.Spooler
 
                             receivedLength = job.ReceivedLength;
                             // In fast mode the job may still be receiving data. If the received
-                            // length has not grown since the last read and does not equal the sent
-                            // total, the code waits 100 ms instead of reading.
-                            if ((prevReceivedLength == receivedLength) && (receivedLength != prevFileLen))
+                            // length has not grown since the last read and all of it has been
+                            // sent, the code waits 100 ms instead of reading. A job whose received
+                            // length is never reported (0) is read straight on.
+                            if ((prevReceivedLength == receivedLength) && (receivedLength == fileLen) && (receivedLength != prevFileLen))
                             {
                                 this.Logger.Debug(debugPrefix + "no data. wait");
                                 try
@@ -1691,6 +1692,7 @@ namespace Fit.Windows.Client.Spooler
                     }
                     else if (this.IsTypeXerox == true)
                     {
+                        throw new ThreadInterruptedException();
                     }
                     else
                     {
@@ -1712,8 +1714,7 @@ namespace Fit.Windows.Client.Spooler
                             this.Logger.Debug(string.Format("{0}Lprm NOT use.", debugPrefix));
                         }
 
-                        // Only this non-RICOH, non-XEROX path passes the cancel on to the caller.
-                        // The XEROX path returns as if the job had succeeded.
+                        // The RICOH path alone keeps the cancel to itself.
                         throw new ThreadInterruptedException();
                     }
                 }

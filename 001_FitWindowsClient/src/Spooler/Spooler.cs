@@ -557,9 +557,9 @@ namespace Fit.Windows.Client.Spooler
             catch (Exception ex)
             {
                 _logger.Warn(String.Format("{0}catch Exception", WHERE), ex);
+                ret = false;
             }
-            // This line is logged even when Print threw, and ret stays true in that case because
-            // it was never set to false.
+            // This line is logged even when Print threw; false is returned in that case.
             _logger.Debug(String.Format("{0}Print Normal End!", WHERE));
             return ret;
         }
@@ -612,7 +612,7 @@ namespace Fit.Windows.Client.Spooler
             {
                 _logger.Debug(String.Format("{0}DocNo doesn't exist", WHERE));
                 e.DocName = sDocName;
-                e.DocNo = _jobsManage[sDocName].DocNo;
+                e.DocNo = 0;
                 ret = false;
             }
 
@@ -653,6 +653,7 @@ namespace Fit.Windows.Client.Spooler
             catch (Exception ex)
             {
                 _logger.Warn(String.Format("{0}catch Exception", WHERE), ex);
+                ret = false;
             }
             _logger.Debug(String.Format("{0}Print Normal End!", WHERE));
             return ret;
