@@ -26,10 +26,11 @@ namespace Fit.Windows.Presentation.Controls
         {
             var uc = (ColorPickerBaseColorSlider)d;
             // Moves the markers to the new colour's hue before listeners are told of the change.
+            // That can set the pure hue colour in its place, so listeners get the colour it holds now.
             uc.SetSelectedColor((Color)e.NewValue);
             if (uc.SelectedChanged != null)
             {
-                uc.SelectedChanged(uc, new ColorSelectedChangeEventArgs((Color)e.OldValue, (Color)e.NewValue));
+                uc.SelectedChanged(uc, new ColorSelectedChangeEventArgs((Color)e.OldValue, (Color)uc.GetValue(SelectedColorProperty)));
             }
         }
 

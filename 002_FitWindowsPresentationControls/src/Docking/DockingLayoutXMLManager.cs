@@ -2,6 +2,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Text;
     using System.Windows;
@@ -66,14 +67,13 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 
                 writer.WriteElementString("ID", i.ToString());
                 writer.WriteElementString("Title", dockableContent.Title);
-                // Values use their default ToString. Location and Size depend on the current
-                // culture's separators and must parse back with the comma split used in
-                // GetSizeFromString and GetLocationFromString.
+                // Location and Size are written in the invariant culture, so they parse back with
+                // the comma split used in GetSizeFromString and GetLocationFromString.
                 writer.WriteElementString("Show", dockableContent.DockingLayout.Show.ToString());
                 writer.WriteElementString("Dock", dockableContent.DockingLayout.Dock.ToString());
                 writer.WriteElementString("DockType", dockableContent.DockingLayout.DockingType.ToString());
-                writer.WriteElementString("Location", dockableContent.DockingLayout.Location.ToString());
-                writer.WriteElementString("Size", dockableContent.DockingLayout.Size.ToString());
+                writer.WriteElementString("Location", dockableContent.DockingLayout.Location.ToString(CultureInfo.InvariantCulture));
+                writer.WriteElementString("Size", dockableContent.DockingLayout.Size.ToString(CultureInfo.InvariantCulture));
                 // Tab_ID, TabGroup_ID and Panel_ID are matched by element name on read, so their
                 // order inside Content does not matter.
                 writer.WriteElementString("Tab_ID", dockableContent.DockingLayout.TabIndex.ToString());
@@ -108,7 +108,7 @@ namespace Fit.Windows.Presentation.Controls.Docking
 
                 writer.WriteElementString("ID", item.Sequence.ToString());
                 writer.WriteElementString("Dock_ID", item.Order.ToString());
-                writer.WriteElementString("Size", item.Size.ToString());
+                writer.WriteElementString("Size", item.Size.ToString(CultureInfo.InvariantCulture));
 
                 writer.WriteFullEndElement();
             }
@@ -409,8 +409,8 @@ namespace Fit.Windows.Presentation.Controls.Docking
             string[] sizeArray = sizeString.Split(',');
             if (sizeArray.Length.Equals(2))
             {
-                double.TryParse(sizeArray[0], out width);
-                double.TryParse(sizeArray[1], out height);
+                double.TryParse(sizeArray[0], NumberStyles.Float, CultureInfo.InvariantCulture, out width);
+                double.TryParse(sizeArray[1], NumberStyles.Float, CultureInfo.InvariantCulture, out height);
             }
 
             if (width <= 0)
@@ -440,8 +440,8 @@ namespace Fit.Windows.Presentation.Controls.Docking
             string[] locationArray = locationString.Split(',');
             if (locationArray.Length.Equals(2))
             {
-                double.TryParse(locationArray[0], out x);
-                double.TryParse(locationArray[1], out y);
+                double.TryParse(locationArray[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                double.TryParse(locationArray[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
             }
 
             return new Point(x, y);

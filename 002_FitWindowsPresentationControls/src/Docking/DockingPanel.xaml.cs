@@ -307,6 +307,9 @@ namespace Fit.Windows.Presentation.Controls.Docking
                 // With no own tabs and exactly one child, that child becomes the side partner of
                 // the split; with none, the new panel is added without a splitter.
                 dockingPanel = ChildPanels[0];
+                dockingPanel.Dock = invdock;
+                dockingPanel.SetDockPath();
+                dockingPanel.SaveLayout();
             }
 
             if (dockingPanel != null)
